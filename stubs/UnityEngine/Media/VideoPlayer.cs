@@ -1,0 +1,92 @@
+// Stand-in of the Unity engine (UnityEngine.Video): VideoPlayer playing a blank placeholder, and its enums.
+namespace UnityEngine.Video
+{
+    public enum VideoSource { VideoClip, Url }
+    public enum VideoRenderMode { CameraFarPlane, CameraNearPlane, RenderTexture, MaterialOverride, APIOnly }
+    public enum VideoAspectRatio { NoScaling, FitVertically, FitHorizontally, FitInside, FitOutside, Stretch }
+    public enum VideoAudioOutputMode { None, AudioSource, Direct, APIOnly }
+
+    // Draws nothing. Prepare completes at the player's next Update (prepareCompleted); a playing video
+    // counts one frame per Update and plays for its clip's length in frame time (a url has no clip: length 0),
+    // then stops. 'frame' keeps its last value when the video ends and goes back to 0 on Stop.
+    public class VideoPlayer : MonoBehaviour
+    {
+        public delegate void EventHandler(VideoPlayer source);
+
+        public event EventHandler prepareCompleted;
+
+        bool _preparing, _playing;
+        float _time;
+
+        public VideoSource source { get; set; }
+        public string url { get; set; }
+        public VideoClip clip { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public bool waitForFirstFrame { get; set; } = true;
+        public VideoAspectRatio aspectRatio { get; set; }
+        public VideoAudioOutputMode audioOutputMode { get; set; }
+        public VideoRenderMode renderMode { get; set; }
+        public RenderTexture targetTexture { get; set; }
+        public Camera targetCamera { get; set; }
+
+        public long frame { get; private set; }
+        public bool isPlaying => _playing;
+
+        float length => source == VideoSource.VideoClip && clip != null ? (float)clip.length : 0f;
+
+        public void EnableAudioTrack(ushort trackIndex, bool enabled)
+        {
+        }
+
+        public void SetTargetAudioSource(ushort trackIndex, AudioSource source)
+        {
+        }
+
+        public void Prepare()
+        {
+            if (!_playing)
+                _preparing = true;
+        }
+
+        public void Play()
+        {
+            if (_playing)
+                return;
+            _preparing = false;
+            _playing = true;
+            _time = 0;
+            frame = 0;
+        }
+
+        public void Stop()
+        {
+            _preparing = _playing = false;
+            _time = 0;
+            frame = 0;
+        }
+
+        void Update()
+        {
+            if (_preparing)
+            {
+                _preparing = false;
+                prepareCompleted?.Invoke(this);
+            }
+            else if (_playing)
+            {
+                frame++;
+                _time += Time.deltaTime;
+                if (_time >= length)
+                    _playing = false;
+            }
+        }
+
+        void OnDisable() => Stop();
+
+        internal override void OnInstantiated(Component original)
+        {
+            prepareCompleted = null;
+            Stop();
+        }
+    }
+}
