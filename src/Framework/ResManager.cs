@@ -173,6 +173,7 @@ namespace Framework
 					else
 					{
 						_loaderManager.Cancel(loader, false);
+						TryLoadNext();
 					}
 				}
 			}
