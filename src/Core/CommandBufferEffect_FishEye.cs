@@ -21,7 +21,7 @@ namespace Core
         {
             base.Awake();
 
-            _material = new Material(ShaderName.Find());
+            _material = new Material(YShaderUtils.Find(ShaderName));
 
             UpdateIntensity();
 

@@ -61,11 +61,11 @@ namespace Core
         {
             base.Awake();
 
-            _matOutline = new Material("Hidden/Outline".Find());
-            _matBlur = new Material("Hidden/Blur".Find());
-            _matCombineSource = new Material("Hidden/CombineSource".Find());
-            _matCombineScreen = new Material("Hidden/CombineScreen".Find());
-            _matBlit = new Material("Hidden/BlitCheckTopY".Find());
+            _matOutline = new Material(YShaderUtils.Find("Hidden/Outline"));
+            _matBlur = new Material(YShaderUtils.Find("Hidden/Blur"));
+            _matCombineSource = new Material(YShaderUtils.Find("Hidden/CombineSource"));
+            _matCombineScreen = new Material(YShaderUtils.Find("Hidden/CombineScreen"));
+            _matBlit = new Material(YShaderUtils.Find("Hidden/BlitCheckTopY"));
 
             // Both textures are sized to the screen at Awake time. The camera then renders into
             // them instead of the screen, which lets the depth buffer be bound as _DepthTexture

@@ -21,7 +21,7 @@ namespace Core
             var pos = Global.Vec2;
             pos.x = _positionStart.x + (_positionEnd.x - _positionStart.x) * _progress;
             pos.y = _positionStart.y + (_positionEnd.y - _positionStart.y) * _progress;
-            transform.SetLocalPositionXY(pos.x, pos.y);
+            TransformUtil.SetLocalPositionXY(transform, pos.x, pos.y);
         }
     }
 }

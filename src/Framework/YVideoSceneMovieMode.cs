@@ -32,7 +32,7 @@ namespace Framework
             quadRectTransform.offsetMin = Vector2.zero;
             quadRectTransform.offsetMax = Vector2.zero;
 
-            var layer = UILayerManager.instance.GetLayer(UILayerType.SceneLayer);
+            var layer = UILayerManager.instance.GetLayer((int)UILayer.Type.Scene);
             layer.AddChild(quadRectTransform, false);
             
             var rawImage = _quad.AddComponent<RawImage>();
