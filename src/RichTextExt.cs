@@ -645,6 +645,15 @@ public class RichTextExt : Text
             info.bound.yMax = maxY;
         }
     }
+    private void Update()
+    {
+        // 重建后的下一帧创建图片占位
+        if (_createSpriteNextFrame)
+        {
+            _createSpriteNextFrame = false;
+            CreateSprites();
+        }
+    }
     /// <summary>
     /// Finds or creates the "Sprites" child. It is anchored at this label's pivot with zero size,
     /// so each anchoredPosition is relative to the pivot.
