@@ -304,6 +304,7 @@ namespace Framework
                 }, y, AutoMoveDuration);
                 _tweener.OnComplete(OnAutoScrollEnd);
             }
+            else OnAutoScrollEnd();
         }
 
         /// <summary>
@@ -313,8 +314,8 @@ namespace Framework
         {
             _tweener = null;
             var value = _linkedBottom.First.Value.value;
-            // The event fires only after the snap tween has finished, and only when the value
-            // actually changed.
+            // The event fires once the center rests at y 0 (after the snap tween, if one ran), and
+            // only when the value actually changed.
             if (value != _currentValue)
             {
                 _currentValue = value;

@@ -22,11 +22,14 @@ namespace Framework
             var cameraObject = new GameObject("UICamera");
             cameraObject.transform.SetParent(transform, false);
             camera = cameraObject.AddComponent<Camera>();
+            // 正交，半高与根节点一致：画布正好铺满摄像机视野（屏幕）
+            camera.orthographic = true;
 
             var rootObject = new GameObject("UIRoot", typeof(RectTransform));
             _root = (RectTransform)rootObject.transform;
             _root.SetParent(transform, false);
             _root.sizeDelta = new Vector2(Screen.width, Screen.height);
+            camera.orthographicSize = _root.sizeDelta.y * 0.5f;
             var canvas = rootObject.AddComponent<Canvas>();
             canvas.renderMode = RenderMode.ScreenSpaceCamera;
             canvas.worldCamera = camera;
@@ -62,6 +65,7 @@ namespace Framework
             float aspect = (float)Screen.width / Screen.height;
             aspect = Mathf.Clamp(aspect, minAspect, maxAspect);
             _root.sizeDelta = new Vector2(width, width / aspect);
+            camera.orthographicSize = _root.sizeDelta.y * 0.5f;
         }
     }
 }
