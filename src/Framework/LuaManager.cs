@@ -11,6 +11,12 @@ namespace Framework
 	{
 		private LuaState _lua;
 
+		/// <summary>The state Init made (tests fetch Lua functions from it).</summary>
+		public LuaState luaState
+		{
+			get { return _lua; }
+		}
+
 		public void Init()
 		{
 			if (_lua != null)

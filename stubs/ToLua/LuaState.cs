@@ -219,6 +219,18 @@ return T
 			return new LuaFunction(this, _lua.Ref(LuaRegistry.Index));
 		}
 
+		/// <summary>The global table of that name, or null.</summary>
+		public LuaTable GetTable(string name)
+		{
+			if (_lua.GetGlobal(name) != LuaType.Table)
+			{
+				_lua.Pop(1);
+				return null;
+			}
+			IntPtr pointer = _lua.ToPointer(-1);
+			return new LuaTable(this, _lua.Ref(LuaRegistry.Index), pointer);
+		}
+
 		public void Collect()
 		{
 			_lua.GarbageCollector(LuaGC.Collect, 0);

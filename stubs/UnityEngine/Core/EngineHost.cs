@@ -121,6 +121,21 @@ namespace UnityEngine
 
         public static void SetAxis(string axisName, float value) => Input._axes[axisName] = value;
 
+        // The native side's UnitySendMessage: methodName(message) on each MonoBehaviour of the named active object.
+        public static void UnitySendMessage(string objectName, string methodName, string message)
+        {
+            GameObject go = FindActive(objectName);
+            if (go == null)
+                return;
+            foreach (Component c in go._components.ToArray())
+            {
+                System.Reflection.MethodInfo m = c is MonoBehaviour ? c.GetType().GetMethod(methodName,
+                    System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic,
+                    null, new[] { typeof(string) }, null) : null;
+                m?.Invoke(c, new object[] { message });
+            }
+        }
+
         public static GameObject FindActive(string name)
         {
             foreach (GameObject go in _objects)
