@@ -127,7 +127,7 @@ namespace ResUpdate
         {
             if (resource.error == null)
             {
-                _unzipper = new DirectoryUnzipper(resource.GetBytes(), FileConfig.LocalPath);
+                _unzipper = new DirectoryUnzipper(resource.GetBytes(), FileConfig.LocalPath + "/");
                 _unzipper.Start();
             }
             else
