@@ -87,19 +87,19 @@ namespace Framework
             List<Action> listAction;
             if (_mapEvent2csListener.TryGetValue(appEvent, out listAction))
             {
-                // Count is read once, so a listener added during dispatch is first called on the
-                // next Dispatch. Removing one mid-loop shifts the entries after it.
-                for (int i = 0, length = listAction.Count; i < length; i++)
+                // A copy is walked, so a listener added during dispatch is first called on the
+                // next Dispatch, and one removed mid-loop is still called this time.
+                foreach (Action action in listAction.ToArray())
                 {
-                    listAction[i]();
+                    action();
                 }
             }
             List<LuaListener> listLuaListener;
             if (_mapEvent2luaListener.TryGetValue(appEvent, out listLuaListener))
             {
-                for (int i = 0, length = listLuaListener.Count; i < length; i++)
+                foreach (LuaListener listener in listLuaListener.ToArray())
                 {
-                    listLuaListener[i].Invoke();
+                    listener.Invoke();
                 }
             }
         }

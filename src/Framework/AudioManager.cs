@@ -154,7 +154,7 @@ namespace Framework
         public void StopBGM(String path)
         {
             // Stops only if the given path is the current BGM.
-            if (_audioBGM.GetAudioPath().Equals(path))
+            if (path.Equals(_audioBGM.GetAudioPath()))
             {
                 _audioBGM.Stop();
             }

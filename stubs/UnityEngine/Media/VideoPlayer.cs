@@ -1,4 +1,7 @@
 // Stand-in of the Unity engine (UnityEngine.Video): VideoPlayer playing a blank placeholder, and its enums.
+using System;
+using System.IO;
+
 namespace UnityEngine.Video
 {
     public enum VideoSource { VideoClip, Url }
@@ -7,8 +10,9 @@ namespace UnityEngine.Video
     public enum VideoAudioOutputMode { None, AudioSource, Direct, APIOnly }
 
     // Draws nothing. Prepare completes at the player's next Update (prepareCompleted); a playing video
-    // counts one frame per Update and plays for its clip's length in frame time (a url has no clip: length 0),
-    // then stops. 'frame' keeps its last value when the video ends and goes back to 0 on Stop.
+    // counts one frame per Update and plays for its clip's length in frame time (a url: the length of the first
+    // video in the plain-form file a file:// url names, else 0), then stops. 'frame' keeps its last value when
+    // the video ends and goes back to 0 on Stop.
     public class VideoPlayer : MonoBehaviour
     {
         public delegate void EventHandler(VideoPlayer source);
@@ -16,7 +20,7 @@ namespace UnityEngine.Video
         public event EventHandler prepareCompleted;
 
         bool _preparing, _playing;
-        float _time;
+        float _time, _length;
 
         public VideoSource source { get; set; }
         public string url { get; set; }
@@ -32,7 +36,17 @@ namespace UnityEngine.Video
         public long frame { get; private set; }
         public bool isPlaying => _playing;
 
-        float length => source == VideoSource.VideoClip && clip != null ? (float)clip.length : 0f;
+        static float UrlLength(string url)
+        {
+            if (url == null || !url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) || !File.Exists(url.Substring(7)))
+                return 0f;
+            foreach (var (_, asset) in PlainAssets.Parse(File.ReadAllText(url.Substring(7))))
+            {
+                if (asset is VideoClip video)
+                    return (float)video.length;
+            }
+            return 0f;
+        }
 
         public void EnableAudioTrack(ushort trackIndex, bool enabled)
         {
@@ -56,6 +70,7 @@ namespace UnityEngine.Video
             _playing = true;
             _time = 0;
             frame = 0;
+            _length = source == VideoSource.Url ? UrlLength(url) : clip != null ? (float)clip.length : 0f;
         }
 
         public void Stop()
@@ -76,7 +91,7 @@ namespace UnityEngine.Video
             {
                 frame++;
                 _time += Time.deltaTime;
-                if (_time >= length)
+                if (_time >= _length)
                     _playing = false;
             }
         }
