@@ -139,6 +139,7 @@ namespace ResUpdate
                 FileUtil.DeleteDirectory(FileConfig.LocalResPath + "/base");
                 FileUtil.DeleteDirectory(FileConfig.LocalProgramPath);
                 FileUtil.DeleteFile(FileConfig.LocalPath + "/version.txt");
+                _localVersion = _appVersion;
             }
 
             _loadingView.SetVersion(_localVersion.version);
