@@ -17,10 +17,6 @@ namespace DragonBones
 
     public class Rectangle
     {
-        public float x;
-        public float y;
-        public float width;
-        public float height;
     }
 
     /// <summary>Data a resource registered with the factory; the stand-in's factory holds none, so removal does nothing.</summary>

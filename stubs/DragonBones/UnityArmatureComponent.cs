@@ -8,8 +8,6 @@ namespace DragonBones
     public class EventObject
     {
         public const string LOOP_COMPLETE = "loopComplete";
-
-        public string type;
     }
 
     /// <summary>The placeholder animation: one loop every FramesPerLoop frames, for ever (it never completes).</summary>
@@ -17,7 +15,7 @@ namespace DragonBones
     {
         public const int FramesPerLoop = 30;
 
-        public bool isCompleted { get; internal set; }
+        public bool isCompleted { get; }
     }
 
     public class UnityArmatureComponent : MonoBehaviour
@@ -53,7 +51,7 @@ namespace DragonBones
         {
             if (_listeners.TryGetValue(type, out var list))
             {
-                var eventObject = new EventObject { type = type };
+                var eventObject = new EventObject();
                 foreach (var listener in list.ToArray())
                 {
                     listener(type, eventObject);

@@ -184,11 +184,11 @@ return T
 			_lua.Pop(1);
 		}
 
-		public void DoString(string chunk, string chunkName = "chunk")
+		public void DoString(string chunk)
 		{
 			int top = _lua.GetTop();
 			PushTraceback();
-			if (_lua.LoadString(chunk, chunkName) != LuaStatus.OK)
+			if (_lua.LoadString(chunk, "chunk") != LuaStatus.OK)
 			{
 				string msg = ToString(_lua, -1);
 				_lua.SetTop(top);

@@ -102,7 +102,6 @@ namespace UnityEngine
         public bool HasProperty(string name) => _props.ContainsKey(name);
 
         public void SetFloat(string name, float value) => _props[name] = value;
-        public float GetFloat(string name) => _props.TryGetValue(name, out object v) && v is float f ? f : 0f;
         public void SetColor(string name, Color value) => _props[name] = value;
         public Color GetColor(string name) => _props.TryGetValue(name, out object v) && v is Color c ? c : Color.white;
         public void SetVector(string name, Vector4 value) => _props[name] = value;
@@ -116,7 +115,6 @@ namespace UnityEngine
         readonly byte[] _bytes;
 
         public TextAsset(string text) { _bytes = Encoding.UTF8.GetBytes(text ?? ""); }
-        internal TextAsset(byte[] bytes) { _bytes = bytes; }
 
         public string text => Encoding.UTF8.GetString(_bytes);
         public byte[] bytes => _bytes;
@@ -134,13 +132,6 @@ namespace UnityEngine
     {
         public float time, value, inTangent, outTangent;
         public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0; }
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time;
-            this.value = value;
-            this.inTangent = inTangent;
-            this.outTangent = outTangent;
-        }
     }
 
     public class AnimationCurve

@@ -8,16 +8,12 @@ namespace UnityEngine
     [Flags]
     public enum DepthTextureMode
     {
-        None = 0,
         Depth = 1,
-        DepthNormals = 2,
-        MotionVectors = 4,
     }
 
     public class Camera : Behaviour
     {
         readonly Dictionary<CameraEvent, List<CommandBuffer>> _buffers = new Dictionary<CameraEvent, List<CommandBuffer>>();
-        internal RenderBuffer _targetColor, _targetDepth;
 
         // The first enabled camera on an active object tagged "MainCamera".
         public static Camera main
@@ -71,8 +67,6 @@ namespace UnityEngine
 
         public void SetTargetBuffers(RenderBuffer colorBuffer, RenderBuffer depthBuffer)
         {
-            _targetColor = colorBuffer;
-            _targetDepth = depthBuffer;
         }
     }
 

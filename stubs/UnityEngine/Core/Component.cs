@@ -14,10 +14,8 @@ namespace UnityEngine
         public override string name { get => _gameObject != null ? _gameObject.name : base.name; set { if (_gameObject != null) _gameObject.name = value; } }
 
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => _gameObject.GetComponent(type);
         public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
         public T[] GetComponentsInChildren<T>() => _gameObject.GetComponentsInChildren<T>();
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => _gameObject.GetComponentsInChildren<T>(includeInactive);
 
         // After Instantiate copied the fields of 'original' into this clone (see Object.CopyFields: Object
         // references into the cloned tree remapped, lists and arrays copied, other references shared).
@@ -84,8 +82,6 @@ namespace UnityEngine
             _methods[(type, method)] = m;
             return m;
         }
-
-        internal bool Has(string method) => Find(GetType(), method) != null;
 
         // Calls a life-cycle method by name; an exception is logged as the engine does, not thrown.
         internal void Call(string method)

@@ -1,5 +1,4 @@
 // Stand-in of the Unity engine: the host's frame driver and input (not an engine API; the player and tests call it).
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine

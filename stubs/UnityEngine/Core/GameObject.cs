@@ -1,7 +1,6 @@
 // Stand-in of the Unity engine (UnityEngine): GameObject and its component list.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -11,8 +10,6 @@ namespace UnityEngine
         internal bool _activeSelf = true;
         internal bool _asset;   // a prefab held by a bundle: outside the scene, never active
         Transform _transform;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name) : this(name, (Type[])null) { }
 
@@ -44,7 +41,6 @@ namespace UnityEngine
         }
 
         public Transform transform => _transform;
-        public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
         public bool activeSelf => _activeSelf;
@@ -106,11 +102,8 @@ namespace UnityEngine
             }
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                {
-                    if (req != null && GetComponent(req) == null)
-                        AddComponent(req);
-                }
+                if (rc.m_Type0 != null && GetComponent(rc.m_Type0) == null)
+                    AddComponent(rc.m_Type0);
             }
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
@@ -158,26 +151,6 @@ namespace UnityEngine
             list.AddRange(go.GetComponents<T>());
             for (int i = 0; i < go._transform.childCount; i++)
                 Collect(go._transform.GetChild(i).gameObject, includeInactive, list);
-        }
-
-        public static GameObject Find(string name)
-        {
-            if (name.Contains('/'))
-            {
-                string first = name.TrimStart('/');
-                int slash = first.IndexOf('/');
-                foreach (GameObject go in EngineHost._objects)
-                {
-                    if (go.transform.parent == null && go.activeInHierarchy && go.name == first.Substring(0, slash))
-                    {
-                        Transform t = go.transform.Find(first.Substring(slash + 1));
-                        if (t != null && t.gameObject.activeInHierarchy)
-                            return t.gameObject;
-                    }
-                }
-                return null;
-            }
-            return EngineHost.FindActive(name);
         }
 
         internal override void DestroyNow()

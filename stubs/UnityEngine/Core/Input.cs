@@ -5,24 +5,13 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0,
         Escape = 27,
-    }
-
-    public enum TouchPhase
-    {
-        Began,
-        Moved,
-        Stationary,
-        Ended,
-        Canceled,
     }
 
     public struct Touch
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public TouchPhase phase { get; set; }
     }
 
     public static class Input

@@ -15,10 +15,8 @@ namespace UnityEngine
         public Transform parent
         {
             get => _parent;
-            set => SetParent(value, true);
         }
 
-        public Transform root => _parent == null ? this : _parent.root;
         public int childCount => _children.Count;
         public Transform GetChild(int index) => _children[index];
 

@@ -20,7 +20,6 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
             if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
             {
                 string path = url.Substring("file://".Length);
@@ -64,7 +63,6 @@ namespace UnityEngine
             _isDone = true;
         }
 
-        public string url { get; }
         public bool isDone => _isDone;
         public float progress => _isDone ? 1f : 0f;
         public string error => _isDone ? _error : null;

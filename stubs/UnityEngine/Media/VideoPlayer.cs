@@ -5,9 +5,9 @@ using System.IO;
 namespace UnityEngine.Video
 {
     public enum VideoSource { VideoClip, Url }
-    public enum VideoRenderMode { CameraFarPlane, CameraNearPlane, RenderTexture, MaterialOverride, APIOnly }
-    public enum VideoAspectRatio { NoScaling, FitVertically, FitHorizontally, FitInside, FitOutside, Stretch }
-    public enum VideoAudioOutputMode { None, AudioSource, Direct, APIOnly }
+    public enum VideoRenderMode { CameraNearPlane, RenderTexture }
+    public enum VideoAspectRatio { FitVertically }
+    public enum VideoAudioOutputMode { AudioSource }
 
     // Draws nothing. Prepare completes at the player's next Update (prepareCompleted); a playing video
     // counts one frame per Update and plays for its clip's length in frame time (a url: the length of the first

@@ -5,21 +5,12 @@ namespace UnityEngine.Rendering
 {
     public enum CameraEvent
     {
-        BeforeDepthTexture,
-        AfterDepthTexture,
-        BeforeForwardOpaque,
-        AfterForwardOpaque,
-        BeforeForwardAlpha,
         AfterForwardAlpha,
-        BeforeImageEffects,
-        AfterImageEffects,
-        AfterEverything
+        BeforeImageEffects
     }
 
     public enum BuiltinRenderTextureType
     {
-        None = 0,
-        CurrentActive = 1,
         CameraTarget = 2
     }
 

@@ -5,7 +5,7 @@ namespace UnityEngine
 {
     public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, Default = 7 }
 
-    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum FilterMode { Bilinear }
 
     public struct RenderBuffer
     {

@@ -11,7 +11,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction> _listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => _listeners.Add(call);
-        public void RemoveListener(UnityAction call) => _listeners.Remove(call);
 
         public void Invoke()
         {
@@ -25,9 +24,7 @@ namespace UnityEngine
 {
     public enum RenderMode
     {
-        ScreenSpaceOverlay,
-        ScreenSpaceCamera,
-        WorldSpace
+        ScreenSpaceCamera
     }
 
     // Stored settings only: nothing is drawn.
@@ -65,7 +62,7 @@ namespace UnityEngine.UI
 
         ButtonClickedEvent _onClick = new ButtonClickedEvent();
 
-        public ButtonClickedEvent onClick { get => _onClick; set => _onClick = value; }
+        public ButtonClickedEvent onClick { get => _onClick; }
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {

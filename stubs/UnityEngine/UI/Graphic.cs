@@ -6,7 +6,6 @@ namespace UnityEngine.UI
     public struct UIVertex
     {
         public Vector3 position;
-        public Color color;
         public Vector2 uv0;
     }
 
@@ -54,8 +53,6 @@ namespace UnityEngine.UI
                 SetMaterialDirty();
             }
         }
-
-        public virtual Texture mainTexture => null;
 
         public RectTransform rectTransform => transform as RectTransform;
 
@@ -122,13 +119,12 @@ namespace UnityEngine.UI
 
         internal void AddRectQuad(VertexHelper vh, Rect r, float fill, Rect uv)
         {
-            Color c = color;
             float xMax = r.x + r.width * fill;
             int start = vh.currentVertCount;
-            vh.AddVert(new Vector3(r.x, r.y), c, new Vector2(uv.x, uv.y));
-            vh.AddVert(new Vector3(r.x, r.yMax), c, new Vector2(uv.x, uv.yMax));
-            vh.AddVert(new Vector3(xMax, r.yMax), c, new Vector2(uv.x + uv.width * fill, uv.yMax));
-            vh.AddVert(new Vector3(xMax, r.y), c, new Vector2(uv.x + uv.width * fill, uv.y));
+            vh.AddVert(new Vector3(r.x, r.y), new Vector2(uv.x, uv.y));
+            vh.AddVert(new Vector3(r.x, r.yMax), new Vector2(uv.x, uv.yMax));
+            vh.AddVert(new Vector3(xMax, r.yMax), new Vector2(uv.x + uv.width * fill, uv.yMax));
+            vh.AddVert(new Vector3(xMax, r.y), new Vector2(uv.x + uv.width * fill, uv.y));
             vh.AddTriangle(start, start + 1, start + 2);
             vh.AddTriangle(start + 2, start + 3, start);
         }
@@ -184,7 +180,7 @@ namespace UnityEngine.UI
             _indices.Clear();
         }
 
-        public void AddVert(Vector3 position, Color color, Vector2 uv0) => _verts.Add(new UIVertex { position = position, color = color, uv0 = uv0 });
+        public void AddVert(Vector3 position, Vector2 uv0) => _verts.Add(new UIVertex { position = position, uv0 = uv0 });
 
         public void AddTriangle(int idx0, int idx1, int idx2)
         {

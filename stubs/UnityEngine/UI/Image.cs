@@ -44,6 +44,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public override Texture mainTexture => _texture;
+        public Texture mainTexture => _texture;
     }
 }

@@ -6,9 +6,7 @@ namespace UnityEngine
 {
     public enum TextAnchor
     {
-        UpperLeft, UpperCenter, UpperRight,
-        MiddleLeft, MiddleCenter, MiddleRight,
-        LowerLeft, LowerCenter, LowerRight
+        UpperLeft
     }
 
     // A font asset; no glyphs in the stand-in (every character is a square cell of the font size).
@@ -22,7 +20,6 @@ namespace UnityEngine
 
     public struct TextGenerationSettings
     {
-        public Color color;
         public int fontSize;
         public TextAnchor textAnchor;
         public Vector2 generationExtents;
@@ -55,22 +52,22 @@ namespace UnityEngine
                 y = top - l * cell;
                 foreach (char ch in lines[l])
                 {
-                    AddQuad(x, y, cell, cell, settings.color);
+                    AddQuad(x, y, cell, cell);
                     x += cell;
                 }
                 if (l < lines.Length - 1)
-                    AddQuad(x, y, 0, 0, settings.color);
+                    AddQuad(x, y, 0, 0);
             }
-            AddQuad(x, y, 0, 0, settings.color);
+            AddQuad(x, y, 0, 0);
             return true;
         }
 
-        void AddQuad(float x, float y, float w, float h, Color c)
+        void AddQuad(float x, float y, float w, float h)
         {
-            _verts.Add(new UIVertex { position = new Vector3(x, y), color = c, uv0 = new Vector2(0, 1) });
-            _verts.Add(new UIVertex { position = new Vector3(x + w, y), color = c, uv0 = new Vector2(1, 1) });
-            _verts.Add(new UIVertex { position = new Vector3(x + w, y - h), color = c, uv0 = new Vector2(1, 0) });
-            _verts.Add(new UIVertex { position = new Vector3(x, y - h), color = c, uv0 = new Vector2(0, 0) });
+            _verts.Add(new UIVertex { position = new Vector3(x, y), uv0 = new Vector2(0, 1) });
+            _verts.Add(new UIVertex { position = new Vector3(x + w, y), uv0 = new Vector2(1, 1) });
+            _verts.Add(new UIVertex { position = new Vector3(x + w, y - h), uv0 = new Vector2(1, 0) });
+            _verts.Add(new UIVertex { position = new Vector3(x, y - h), uv0 = new Vector2(0, 0) });
         }
 
         public float GetPreferredWidth(string str, TextGenerationSettings settings)
@@ -93,8 +90,6 @@ namespace UnityEngine.UI
 
         protected string m_Text = "";
         protected bool m_DisableFontTextureRebuiltCallback;
-        Font _font;
-        bool _fontSet;
         int _fontSize = 14;
         TextAnchor _alignment = TextAnchor.UpperLeft;
         TextGenerator _generator, _layoutGenerator;
@@ -120,22 +115,14 @@ namespace UnityEngine.UI
             }
         }
 
-        // Missing art is a placeholder: a Text shows with a built-in font until one is set.
+        // Missing art is a placeholder: a Text shows with a built-in font.
         public Font font
         {
             get
             {
-                if (_fontSet)
-                    return _font;
                 if (s_Placeholder == null)
                     s_Placeholder = new Font("Placeholder");
                 return s_Placeholder;
-            }
-            set
-            {
-                _font = value;
-                _fontSet = true;
-                SetAllDirty();
             }
         }
 
@@ -152,11 +139,6 @@ namespace UnityEngine.UI
         public TextAnchor alignment
         {
             get => _alignment;
-            set
-            {
-                _alignment = value;
-                SetVerticesDirty();
-            }
         }
 
         public float pixelsPerUnit => 1f;
@@ -178,7 +160,6 @@ namespace UnityEngine.UI
         {
             return new TextGenerationSettings
             {
-                color = color,
                 fontSize = fontSize,
                 textAnchor = alignment,
                 generationExtents = extents,
