@@ -14,18 +14,14 @@ using Xunit;
 public class LuaAndDataTests : IDisposable
 {
 	private readonly TestEnv _env = new TestEnv();
-	private readonly StringWriter _out = new StringWriter();
-	private readonly TextWriter _oldOut = Console.Out;
 
 	public LuaAndDataTests()
 	{
-		Console.SetOut(_out);
 		AppEventDispatcher.instance.Dispose();
 	}
 
 	public void Dispose()
 	{
-		Console.SetOut(_oldOut);
 		_env.Dispose();
 	}
 
@@ -41,7 +37,7 @@ public class LuaAndDataTests : IDisposable
 
 	private string[] Printed()
 	{
-		return _out.ToString().Replace("\r", "").TrimEnd('\n').Split('\n');
+		return _env.output.ToString().Replace("\r", "").TrimEnd('\n').Split('\n');
 	}
 
 	// ---- 14: Lua bindings ----
@@ -224,7 +220,7 @@ view = {name = 'view'}");
 		EngineHost.SetMouseButton(0, true);
 		EngineHost.Frames(3);
 		Assert.False(glass.activeSelf);
-		Assert.Empty(_out.ToString());
+		Assert.Empty(_env.output.ToString());
 		EngineHost.SetMouseButton(0, false);
 		EngineHost.Frame();
 		Assert.Equal(new[] { "done" }, Printed());

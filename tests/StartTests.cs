@@ -12,12 +12,9 @@ using Xunit;
 public class StartTests : IDisposable
 {
 	private readonly TestEnv _env = new TestEnv();
-	private readonly StringWriter _out = new StringWriter();
-	private readonly TextWriter _oldOut = Console.Out;
 
 	public StartTests()
 	{
-		Console.SetOut(_out);
 		// The app data, in its plainest form; the latest version.txt is read from srv/ when the network is reachable.
 		var urls = new StringBuilder();
 		foreach (string key in new[] { "server", "version", "loginUid", "loginPhone", "loginPhoneVerify", "loginPassword", "modifyPassword",
@@ -42,7 +39,6 @@ public class StartTests : IDisposable
 
 	public void Dispose()
 	{
-		Console.SetOut(_oldOut);
 		_env.Dispose();
 	}
 
@@ -77,7 +73,7 @@ public class StartTests : IDisposable
 
 	private bool MainRan()
 	{
-		return _out.ToString().Contains("Main ");
+		return _env.output.ToString().Contains("Main ");
 	}
 
 	private static void Tap(string name)
@@ -96,7 +92,7 @@ public class StartTests : IDisposable
 		EngineHost.FindActive("startdh_1").GetComponent<UnityArmatureComponent>().AddEventListener("loopComplete", (t, e) => loopFrame = Time.frameCount);
 
 		Assert.True(Run(MainRan));
-		Assert.Contains("Main Splash(Clone) (GameObject)", _out.ToString());
+		Assert.Contains("Main Splash(Clone) (GameObject)", _env.output.ToString());
 		Assert.Equal("test", Core.Config.ChannelId);
 		Assert.Equal("2.3.4", Core.Config.Version);
 		Assert.Equal("v 2.3.4", EngineHost.FindActive("Txt_Version").GetComponent<Text>().text);
@@ -132,7 +128,7 @@ public class StartTests : IDisposable
 		Tap("Btn_Cancel");
 
 		Assert.True(Run(MainRan));
-		Assert.Contains("Main Splash(Clone)", _out.ToString());
+		Assert.Contains("Main Splash(Clone)", _env.output.ToString());
 		Assert.False(Directory.Exists(_env.root + "/local/Res/base"));
 		Assert.False(File.Exists(_env.root + "/local/version.txt"));
 		Assert.Equal("2.3.4", Core.Config.Version);
@@ -158,7 +154,7 @@ public class StartTests : IDisposable
 		ServePackage("r1.bytes", true);
 
 		Assert.True(Run(MainRan));
-		Assert.Contains("Main updated Splash(Clone)", _out.ToString());
+		Assert.Contains("Main updated Splash(Clone)", _env.output.ToString());
 		var saved = new Framework.Version();
 		saved.Decode(File.ReadAllText(_env.root + "/local/version.txt"));
 		Assert.Equal("r1.bytes", saved.GetResVersion(0).url);

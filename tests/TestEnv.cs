@@ -9,9 +9,13 @@ using UnityEngine;
 public sealed class TestEnv : IDisposable
 {
 	public readonly string root;
+	/// <summary>What the program printed (the log and Lua's print).</summary>
+	public readonly StringWriter output = new StringWriter();
+	private readonly TextWriter _oldOut = Console.Out;
 
 	public TestEnv()
 	{
+		Console.SetOut(output);
 		EngineHost.Reset();
 		root = Path.Combine(Path.GetTempPath(), "gc-tests-" + Guid.NewGuid().ToString("N"));
 		Application.streamingAssetsPath = root + "/app";
@@ -32,6 +36,7 @@ public sealed class TestEnv : IDisposable
 
 	public void Dispose()
 	{
+		Console.SetOut(_oldOut);
 		EngineHost.Reset();
 		ResManager.instance.Dispose();
 		try { Directory.Delete(root, true); } catch (IOException) { }
