@@ -8,41 +8,28 @@ using Xunit;
 // ResManager: loads by url (WWW) and by asset path (bundles with dependencies), its loader policy and cache.
 public class ResManagerTests : IDisposable
 {
-	private readonly string _root;
+	private readonly TestEnv _env = new TestEnv();
 	private readonly Dictionary<string, int> _doneAt = new Dictionary<string, int>();
 
 	public ResManagerTests()
 	{
-		EngineHost.Reset();
-		_root = Path.Combine(Path.GetTempPath(), "resmgr-" + Guid.NewGuid().ToString("N"));
-		Application.streamingAssetsPath = _root + "/app";
-		Application.persistentDataPath = _root + "/local";
 		for (int i = 0; i < 20; i++)
 		{
-			Write("app/t" + i + ".txt", "text" + i);
+			_env.Write("app/t" + i + ".txt", "text" + i);
 		}
-		Write("app/Res/assetPathData.txt", "{\"Assets/T/A.prefab\": \"view/a.ab\"}");
-		Write("app/Res/dependenciesData.txt", "{\"view/a.ab\": [\"common/b.ab\"], \"common/b.ab\": [\"common/c.ab\"]}");
-		Write("app/Res/addonPackageData.txt", "{\"story1\": \"1.0.0\"}");
-		Write("app/Res/view/a.ab", "asset Assets/T/A.prefab prefab\n  Dialog/Text Text\n");
-		Write("app/Res/common/b.ab", "asset Assets/T/B.txt text\n  b\n");
-		Write("app/Res/common/c.ab", "asset Assets/T/C.txt text\n  app c\n");
+		_env.Write("app/Res/assetPathData.txt", "{\"Assets/T/A.prefab\": \"view/a.ab\"}");
+		_env.Write("app/Res/dependenciesData.txt", "{\"view/a.ab\": [\"common/b.ab\"], \"common/b.ab\": [\"common/c.ab\"]}");
+		_env.Write("app/Res/addonPackageData.txt", "{\"story1\": \"1.0.0\"}");
+		_env.Write("app/Res/view/a.ab", "asset Assets/T/A.prefab prefab\n  Dialog/Text Text\n");
+		_env.Write("app/Res/common/b.ab", "asset Assets/T/B.txt text\n  b\n");
+		_env.Write("app/Res/common/c.ab", "asset Assets/T/C.txt text\n  app c\n");
 
-		ResManager.instance.Dispose();
 		new GameObject("Scheduler").AddComponent<ScheduleManager>();
 	}
 
 	public void Dispose()
 	{
-		ResManager.instance.Dispose();
-		Directory.Delete(_root, true);
-	}
-
-	private void Write(string name, string text)
-	{
-		string path = _root + "/" + name;
-		Directory.CreateDirectory(Path.GetDirectoryName(path));
-		File.WriteAllText(path, text);
+		_env.Dispose();
 	}
 
 	private static string Url(string name)
@@ -94,7 +81,7 @@ public class ResManagerTests : IDisposable
 	[Fact]
 	public void LoadsATextFileABundleAndAnAssetWithDependencies()
 	{
-		Write("local/Res/common/c.ab", "asset Assets/T/C.txt text\n  local c\n");
+		_env.Write("local/Res/common/c.ab", "asset Assets/T/C.txt text\n  local c\n");
 		InitSettings();
 
 		Assert.Equal("text3", LoadNow(Url("t3.txt"), ResLoadType.WWW).GetText());
@@ -190,7 +177,7 @@ public class ResManagerTests : IDisposable
 
 		// An error is reported, and the same url loads again once the file is there.
 		Assert.NotNull(LoadNow(Url("late.txt"), ResLoadType.WWW).error);
-		Write("app/late.txt", "now here");
+		_env.Write("app/late.txt", "now here");
 		YResource late = LoadNow(Url("late.txt"), ResLoadType.WWW);
 		Assert.Null(late.error);
 		Assert.Equal("now here", late.GetText());
@@ -204,7 +191,7 @@ public class ResManagerTests : IDisposable
 		var dependencies = new ResDependenciesData();
 		for (int i = 0; i < 8; i++)
 		{
-			Write("app/Res/x" + i + ".ab", "asset Assets/X/X" + i + ".prefab prefab\n");
+			_env.Write("app/Res/x" + i + ".ab", "asset Assets/X/X" + i + ".prefab prefab\n");
 			assetPath.Decode("{\"Assets/X/X" + i + ".prefab\": \"x" + i + ".ab\"}");
 			dependencies.AddDependency("x" + i + ".ab", "common/c.ab");
 		}
@@ -229,9 +216,9 @@ public class ResManagerTests : IDisposable
 
 		// An unknown path or a missing bundle ends in an error.
 		Assert.NotNull(LoadNow("Assets/T/None.prefab", ResLoadType.AssetBudnle).error);
-		Write("app/Res/assetPathData.txt", "{\"Assets/T/Lost.prefab\": \"lost.ab\"}");
+		_env.Write("app/Res/assetPathData.txt", "{\"Assets/T/Lost.prefab\": \"lost.ab\"}");
 		var lost = new ResAssetPathData();
-		lost.Decode(File.ReadAllText(_root + "/app/Res/assetPathData.txt"));
+		lost.Decode(File.ReadAllText(_env.root + "/app/Res/assetPathData.txt"));
 		ResManager.instance.AddAssetBundleSetting(new ResDependenciesData(), lost);
 		Assert.NotNull(LoadNow("Assets/T/Lost.prefab", ResLoadType.AssetBudnle).error);
 	}
