@@ -118,6 +118,11 @@ namespace Framework
         /// </summary>
         private void OnAudioLoaded(YResource resource)
         {
+            // A resource keeps its listeners: a failed load that is loaded again calls this player again.
+            if (!_isLoading || resource.url != _audioPath)
+            {
+                return;
+            }
             _isLoading = false;
             if (resource.error != null)
             {

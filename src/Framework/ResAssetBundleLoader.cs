@@ -112,7 +112,11 @@ namespace Framework
 
 		private void OnBundleLoaded(YResource bundle)
 		{
-			_mapUrl2progress.Remove(bundle.url);
+			// A resource keeps its listeners, so a bundle that failed and is loaded again calls a loader that is done.
+			if (!_mapUrl2progress.Remove(bundle.url))
+			{
+				return;
+			}
 			if (!string.IsNullOrEmpty(bundle.error))
 			{
 				_isRequesting = false;

@@ -10,7 +10,7 @@ public static class Program
     {
         string folder = args.Length > 0 ? args[0] : FindAppData();
         string port = args.Length > 1 ? args[1] : "8765";
-        folder = Path.GetFullPath(folder);
+        folder = Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar);
 
         var listener = new HttpListener();
         listener.Prefixes.Add("http://127.0.0.1:" + port + "/");

@@ -1,4 +1,4 @@
-// Stand-in of the Unity engine (UnityEngine): Debug (prints to the console) and LogType.
+// Stand-in of the Unity engine (UnityEngine): Debug (prints to the console, raises logMessageReceived for errors and exceptions) and LogType.
 using System;
 
 namespace UnityEngine
@@ -27,9 +27,8 @@ namespace UnityEngine
             string text = message?.ToString() ?? "Null";
             string prefix = type == LogType.Log || type == LogType.Exception ? "" : type + ": ";
             Console.WriteLine(prefix + text);
-            if (stackTrace == null)
-                stackTrace = type == LogType.Error ? Environment.StackTrace : "";
-            Application.RaiseLog(text, stackTrace, type);
+            if (type == LogType.Error || type == LogType.Exception)
+                Application.RaiseLog(text, stackTrace ?? Environment.StackTrace, type);
         }
     }
 }
