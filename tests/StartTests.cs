@@ -30,7 +30,7 @@ public class StartTests : IDisposable
 			+ "\"Assets/GalmeVia/Res/View/System/ConfirmView.prefab\":\"view/system.ab\",\"Assets/GalmeVia/Res/View/System/SelectView.prefab\":\"view/system.ab\"}");
 		_env.Write("app/Res/dependenciesData.txt", "{}");
 		_env.Write("app/Res/addonPackageData.txt", "{}");
-		_env.Write("app/Res/audio/common.ab", "asset Assets/GalmeVia/Res/Audio/Common/MS001.mp3 audio 1");
+		_env.Write("app/Res/audio/common.ab", "asset Assets/GalmeVia/Res/Audio/Common/MS001.mp3 audio 60");
 		_env.Write("app/Res/view/system.ab", "asset Assets/GalmeVia/Res/View/System/ConfirmView.prefab prefab\n  Dialog/Txt_Title Text\n  Dialog/Text Text\n"
 			+ "  Dialog/Button/Text Text\nasset Assets/GalmeVia/Res/View/System/SelectView.prefab prefab\n  Dialog/Txt_Title Text\n  Dialog/Text Text\n"
 			+ "  Dialog/Btn_Confirm/Text Text\n  Dialog/Btn_Cancel/Text Text\n");
@@ -99,6 +99,8 @@ public class StartTests : IDisposable
 		// the start ends with the bar at 2 of 3, and in the frame of a loop end of the splash animation
 		Assert.Equal("66%", EngineHost.FindActive("Txt_Progress").GetComponent<Text>().text);
 		Assert.Equal(Time.frameCount - 1, loopFrame);
+		// the start sound, loaded through ResManager, still plays through AudioManager
+		Assert.Contains(AudioManager.instance.GetComponentsInChildren<AudioSource>(), s => s.isPlaying && s.clip != null);
 	}
 
 	[Fact]
