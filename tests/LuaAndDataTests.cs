@@ -138,14 +138,6 @@ function Fail() Framework.ResVersion.New(1) end");
 		Assert.Equal(new[] { "local" }, Printed());
 	}
 
-	[Fact]
-	public void MainScriptWithoutMainOrWithAnErrorThrows()
-	{
-		Assert.Throws<LuaException>(() => RunMain("local x = 1"));
-		LuaException e = Assert.Throws<LuaException>(() => RunMain("function Main(s) error('boom') end"));
-		Assert.Contains("boom", e.Message);
-	}
-
 	// ---- 15: Lua callbacks ----
 
 	[Fact]

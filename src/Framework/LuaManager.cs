@@ -35,10 +35,6 @@ namespace Framework
 		{
 			_lua.Require("main");
 			LuaFunction main = _lua.GetFunction("Main");
-			if (main == null)
-			{
-				throw new LuaException("main.lua defines no function Main");
-			}
 			main.Call(splash);
 			main.Dispose();
 		}
