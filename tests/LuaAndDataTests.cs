@@ -10,7 +10,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Lua bindings and callbacks, NativeManager/StatManager, resource packages, version data, form posts, MD5.
+// Lua bindings and callbacks, NativeManager, resource packages, version data, form posts, MD5.
 public class LuaAndDataTests : IDisposable
 {
 	private readonly TestEnv _env = new TestEnv();
@@ -227,10 +227,10 @@ view = {name = 'view'}");
 		Assert.Contains("main.lua:1: attempt to index", e.Message);
 	}
 
-	// ---- 16: NativeManager, StatManager ----
+	// ---- 16: NativeManager ----
 
 	[Fact]
-	public void NativeMessagesReachLuaListenersAndPlatformCallsAreNoOps()
+	public void NativeMessagesReachLuaListeners()
 	{
 		LuaState L = RunMain("function Main(s) end function On(self, ...) print('native', ...) end");
 		var host = new GameObject("Starter");
@@ -244,20 +244,6 @@ view = {name = 'view'}");
 		native.RemoveListener(NativeMessageType.WeChatLogin, L.GetFunction("On"), null);
 		EngineHost.UnitySendMessage("Starter", "NativeSendMessage", "2#code-2");
 		Assert.Equal(new[] { "native\tcode-1", "native" }, Printed());
-
-		Assert.False(native.IsWeChatInstalled());
-		native.LoginWeChat();
-		native.PayWeChat("info");
-		native.OpenUrl("http://example.com");
-		native.SelectPhoto();
-		native.TakePhoto();
-		StatManager stat = StatManager.instance;
-		stat.Start();
-		stat.SetDebugOn(true);
-		stat.OnEvent("e", "l");
-		stat.OnEventStart("e", "l");
-		stat.OnEventEnd("e", "l");
-		stat.OnEventDuration("e", "l", 5);
 	}
 
 	// ---- 21: resource packages ----

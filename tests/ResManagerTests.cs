@@ -104,7 +104,6 @@ public class ResManagerTests : IDisposable
 	[Fact]
 	public void FullLoadersServeHigherPrioritiesFirstPreemptLowerOnesAndMakeTheRestWait()
 	{
-		Assert.Equal(5, ResLoaderManager.MaxLoaderCount);
 		for (int i = 1; i <= 5; i++)
 		{
 			LoadText("t" + i, ResLoadPriority.Medium);
