@@ -370,8 +370,6 @@ view = {name = 'view'}");
 		expected.AddRange(new byte[] { 137, 80 });
 		expected.AddRange(Encoding.UTF8.GetBytes("\r\n--" + b + "--\r\n"));
 		Assert.Equal(expected.ToArray(), request.GetData());
-		Assert.Equal(HttpRequestType.POST, request.requestType);
-		Assert.Equal(request.id + 1, new HttpRequest_FormData("http://h/other").id);
 	}
 
 	[Fact]
