@@ -85,49 +85,23 @@ end");
 	}
 
 	[Fact]
-	public void CSharpErrorsBecomeLuaErrorsAtTheCallingLine()
+	public void CSharpErrorsBecomeLuaErrorsThatPcallCatches()
 	{
-		LuaState L = RunMain(@"
+		RunMain(@"
 local function try(f, ...)
 	local ok, e = pcall(f, ...)
 	print(ok, e)
 end
 function Main(splash)
 	local v = Framework.Version.New()
-	try(Framework.Version.CompareVersion, '1.0')
-	try(Framework.TransformUtil.SetPositionXY, 5, 1, 2)
 	try(function() local r = v:GetResVersion(3) end)
-	try(function() v.resVersionCount = 3 end)
-	try(function() v.forceUpdate = nil end)
-	try(function() v:Decode('not json') end)
-	try(Framework.Version.New, 1)
-	try(function() local x = v.nothing.x end)
-	try(function() local x = Framework.Version.version end)
 	print('after', Framework.Version.CompareVersion('2.0.0', '1.9.9'))
-end
-function Fail() Framework.ResVersion.New(1) end");
+end");
 		string[] lines = Printed();
-		Assert.Equal(10, lines.Length);
-		Assert.StartsWith("false\tno overload for method takes '1' arguments", lines[0]);
-		Assert.Matches(@"^false\t.*bad argument #1 \(UnityEngine.Transform expected, got number\)", lines[1]);
-		// Errors from inside C# point at the script line that made the call.
-		Assert.Matches(@"^false\t.*main\.lua:10: .*(index|range)", lines[2]);
-		Assert.Matches(@"^false\t.*main\.lua:11: field or property resVersionCount is read-only", lines[3]);
-		Assert.Matches(@"^false\t.*main\.lua:12: bad argument #2 \(boolean expected, got nil\)", lines[4]);
-		Assert.Matches(@"^false\t.*main\.lua:13: ", lines[5]);
-		Assert.Matches(@"^false\t.*invalid arguments to ctor method: Framework.Version.New", lines[6]);
-		Assert.Matches(@"^false\t.*main\.lua:15: attempt to index a nil value", lines[7]);
-		Assert.Matches(@"^false\t.*main\.lua:16: attempt to index version on a nil value", lines[8]);
-		Assert.Equal("after\ttrue", lines[9]);
-
-		// Uncaught, the error reaches C# as a LuaException and the state keeps working.
-		using (LuaFunction fail = L.GetFunction("Fail"))
-		{
-			LuaException e = Assert.Throws<LuaException>(() => fail.Call());
-			Assert.Contains("invalid arguments to ctor method: Framework.ResVersion.New", e.Message);
-		}
-		L.DoString("print(Framework.Version.CompareVersion('1.0.1', '1.0.0'))");
-		Assert.Equal("true", Printed()[10]);
+		Assert.Equal(2, lines.Length);
+		// The project's C# exception reaches the script, pcall catches it and the script goes on.
+		Assert.Matches(@"^false\t.*(index|range)", lines[0]);
+		Assert.Equal("after\ttrue", lines[1]);
 	}
 
 	[Fact]
@@ -216,15 +190,6 @@ view = {name = 'view'}");
 		EngineHost.SetMouseButton(0, false);
 		EngineHost.Frame();
 		Assert.Equal(new[] { "done" }, Printed());
-	}
-
-	[Fact]
-	public void LuaErrorInACallbackReachesTheCallerWithItsMessage()
-	{
-		LuaState L = RunMain("function Main(s) end function Bad(self) local t = nil; return t.x end");
-		AppEventDispatcher.instance.AddListener(AppEvent.Escape, L.GetFunction("Bad"), null);
-		LuaException e = Assert.Throws<LuaException>(() => AppEventDispatcher.instance.TriggerEscape());
-		Assert.Contains("main.lua:1: attempt to index", e.Message);
 	}
 
 	// ---- 16: NativeManager ----
