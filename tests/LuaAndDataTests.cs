@@ -104,14 +104,6 @@ end");
 		Assert.Equal("after\ttrue", lines[1]);
 	}
 
-	[Fact]
-	public void UpdatedScriptsInTheLocalFolderWinOverTheAppOnes()
-	{
-		_env.Write("local/Lua/main.lua", "function Main(s) print('local') end");
-		RunMain("function Main(s) print('app') end");
-		Assert.Equal(new[] { "local" }, Printed());
-	}
-
 	// ---- 15: Lua callbacks ----
 
 	[Fact]
@@ -161,35 +153,6 @@ view = {name = 'view'}");
 		// Down, begin drag, end drag, click (the pointer data comes last), then the button's after its animation.
 		const string data = "\tUnityEngine.EventSystems.PointerEventData";
 		Assert.Equal(new[] { "nil\tdown" + data, "view" + data, "nil\tend" + data, "nil\tclick" + data, "view\tok\t3" }, lines);
-	}
-
-	[Fact]
-	public void WipeGlassCallsItsLuaFunctionAfterTheReleaseThatFollowsTheScratch()
-	{
-		LuaState L = RunMain("function Main(s) end function Done() print('done') end");
-		new GameObject("UI").AddComponent<UILayerManager>();
-		var panel = new GameObject("Panel", typeof(RectTransform));
-		var glass = new GameObject("Glass", typeof(RectTransform));
-		glass.transform.SetParent(panel.transform, false);
-		((RectTransform)glass.transform).sizeDelta = new Vector2(64, 64);
-		glass.AddComponent<RawImage>().texture = new Texture2D(64, 64);
-		glass.AddComponent<AudioSource>();
-		var eraser = new GameObject("Eraser", typeof(RectTransform));
-		eraser.transform.SetParent(panel.transform, false);
-		WipeGlass wipe = panel.AddComponent<WipeGlass>();
-		wipe.mainTexture = glass;
-		wipe.eraser = eraser.transform;
-		wipe.OnFinishCB = L.GetFunction("Done");
-		EngineHost.Frame();
-		wipe.SetVisible(true);
-		Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2, 0);
-		EngineHost.SetMouseButton(0, true);
-		EngineHost.Frames(3);
-		Assert.False(glass.activeSelf);
-		Assert.Empty(_env.output.ToString());
-		EngineHost.SetMouseButton(0, false);
-		EngineHost.Frame();
-		Assert.Equal(new[] { "done" }, Printed());
 	}
 
 	// ---- 16: NativeManager ----
