@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 1-8: the start chain through Starter, as the player runs it, up to the Lua main script.
+// Jobs 1-8: the start chain through Starter, as the player runs it, up to the Lua main script; job 32: its dialogs.
 public class StartTests : IDisposable
 {
 	private readonly TestEnv _env = new TestEnv();
@@ -172,5 +172,30 @@ public class StartTests : IDisposable
 
 		Assert.True(Application.quitRequested);
 		Assert.False(MainRan());
+	}
+
+	[Fact]
+	public void UpdateDialogShowsItsTextsOnceLoadedAndATapCallsBackOnceAndClosesIt()
+	{
+		Application.internetReachability = NetworkReachability.NotReachable;
+		StartPlayer();
+		Assert.True(Run(MainRan));
+		var early = new ResUpdate.ResUpdateConfirmView();
+		early.Show("t", "closed before its prefab loaded", "ok", () => { });
+		early.Close();
+		int confirms = 0, cancels = 0;
+		new ResUpdate.ResUpdateSelectView().Show("标题", "内容", "确认", "取消", () => confirms++, () => cancels++);
+		Assert.Null(EngineHost.FindActive("SelectView(Clone)"));
+
+		Assert.True(Run(() => EngineHost.FindActive("SelectView(Clone)") != null));
+		Transform dialog = EngineHost.FindActive("SelectView(Clone)").transform;
+		Func<string, string> text = path => dialog.Find("Dialog/" + path).GetComponent<Text>().text;
+		Assert.Equal(new[] { "标题", "内容", "确认", "取消" }, new[] { text("Txt_Title"), text("Text"), text("Btn_Confirm/Text"), text("Btn_Cancel/Text") });
+		Tap("Btn_Confirm");
+		EngineHost.Frame();
+
+		Assert.Equal((1, 0), (confirms, cancels));
+		Assert.Null(EngineHost.FindActive("SelectView(Clone)"));
+		Assert.Null(EngineHost.FindActive("ConfirmView(Clone)"));
 	}
 }
