@@ -240,18 +240,27 @@ view = {name = 'view'}");
 	[Fact]
 	public void NativeMessagesReachLuaListenersAndPlatformCallsAreNoOps()
 	{
-		LuaState L = RunMain("function Main(s) end function On(self, ...) print('native', ...) end");
+		LuaState L = RunMain("function Main(s) end function On(self, ...) print('native', ...) end function Once(self, ...) print('once', ...) Native.Off() end");
 		var host = new GameObject("Starter");
 		NativeManager native = host.AddComponent<NativeManager>();
+		// A listener that removes itself while the message is delivered (Lua's RemoveListener, bound here as Native.Off).
+		LuaFunction once = L.GetFunction("Once");
+		L.BeginModule(null);
+		L.BeginClass(typeof(LuaAndDataTests), typeof(object), "Native");
+		L.RegFunction("Off", p => { native.RemoveListener(NativeMessageType.SelectPhoto, once, null); return 0; });
+		L.EndClass();
+		L.EndModule();
 		native.AddListener(NativeMessageType.WeChatLogin, L.GetFunction("On"), null);
 		native.AddListener(NativeMessageType.WeChatLogin, L.GetFunction("On"), null);
+		native.AddListener(NativeMessageType.SelectPhoto, once, null);
 		native.AddListener(NativeMessageType.SelectPhoto, L.GetFunction("On"), null);
 		EngineHost.UnitySendMessage("Starter", "NativeSendMessage", "2#code-1");
+		EngineHost.UnitySendMessage("Starter", "NativeSendMessage", "1#x");
 		EngineHost.UnitySendMessage("Starter", "NativeSendMessage", "1");
 		EngineHost.UnitySendMessage("Starter", "NativeSendMessage", "3#paid");
 		native.RemoveListener(NativeMessageType.WeChatLogin, L.GetFunction("On"), null);
 		EngineHost.UnitySendMessage("Starter", "NativeSendMessage", "2#code-2");
-		Assert.Equal(new[] { "native\tcode-1", "native" }, Printed());
+		Assert.Equal(new[] { "native\tcode-1", "once\tx", "native\tx", "native" }, Printed());
 
 		Assert.False(native.IsWeChatInstalled());
 		native.LoginWeChat();

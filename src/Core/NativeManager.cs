@@ -121,9 +121,9 @@ namespace Core
             List<LuaListener> listListener;
             if (_mapType2listeners.TryGetValue(messageType, out listListener))
             {
-                for (int i = 0, length = listListener.Count; i < length; i++)
+                foreach (LuaListener listener in listListener.ToArray())
                 {
-                    listListener[i].Invoke(args);
+                    listener.Invoke(args);
                 }
             }
         }
@@ -133,9 +133,9 @@ namespace Core
             List<LuaListener> listListener;
             if (_mapType2listeners.TryGetValue(messageType, out listListener))
             {
-                for (int i = 0, length = listListener.Count; i < length; i++)
+                foreach (LuaListener listener in listListener.ToArray())
                 {
-                    listListener[i].Invoke();
+                    listener.Invoke();
                 }
             }
         }
