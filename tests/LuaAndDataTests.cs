@@ -333,14 +333,14 @@ view = {name = 'view'}");
 	{
 		var v = new Framework.Version();
 		v.Decode("{\"version\": \"1.0.0\", \"resUrl\": \"http://h/res/\", \"foreceVersion\": \"0.9.0\", \"forceUpdate\": true,"
-			+ " \"appUrl\": \"http://h/app\", \"resVersions\": [{\"version\": \"1.0.1\", \"url\": \"a.bytes\", \"md5\": \"ab\", \"size\": 12, \"forceUpdate\": true},"
+			+ " \"appUrl\": \"http://h/app\", \"resVersions\": [{\"version\": \"1.0.1\", \"url\": \"a.bytes\", \"md5\": \"ab\", \"size\": 3000000000, \"forceUpdate\": true},"
 			+ " {\"version\": \"1.0.2\", \"url\": \"b.bytes\", \"md5\": \"cd\", \"size\": 3}]}");
 		var back = new Framework.Version();
 		back.Decode(v.Encode());
 		Assert.Equal(new object[] { "1.0.0", "http://h/res/", "0.9.0", true, "http://h/app", 2 },
 			new object[] { back.version, back.resUrl, back.foreceVersion, back.forceUpdate, back.appUrl, back.resVersionCount });
 		ResVersion r0 = back.GetResVersion(0), r1 = back.GetResVersion(1);
-		Assert.Equal(new object[] { "1.0.1", "a.bytes", "ab", 12L, true }, new object[] { r0.version, r0.url, r0.md5, r0.size, r0.forceUpdate });
+		Assert.Equal(new object[] { "1.0.1", "a.bytes", "ab", 3000000000L, true }, new object[] { r0.version, r0.url, r0.md5, r0.size, r0.forceUpdate });
 		Assert.Equal(new object[] { "1.0.2", "b.bytes", "cd", 3L, false }, new object[] { r1.version, r1.url, r1.md5, r1.size, r1.forceUpdate });
 
 		var bare = new Framework.Version();

@@ -119,7 +119,7 @@ namespace Framework
                 v.md5 = dict2["md5"].ToString();
                 // Each entry needs "version", "url", "md5" and "size"; only "forceUpdate" is
                 // optional.
-                v.size = System.Convert.ToInt32(dict2["size"]);
+                v.size = System.Convert.ToInt64(dict2["size"]);
 
                 if (dict2.ContainsKey("forceUpdate"))
                 {
