@@ -383,6 +383,8 @@ public class ManagerTests : IDisposable
 		video.PlaySceneVideoFile(Video, () => _calls.Add("scene"));
 		video.PlayTextureVideoUrl(url, texture, () => _calls.Add("texture"));
 		video.PlayMaterialVideoFile(Video + "2", material, fn, table);
+		// A url has no clip: the scene quad shows a texture of the screen's size.
+		video.PlaySceneVideoUrl("file://" + _env.root + "/data/Resources/" + Video + "2.asset", () => _calls.Add("scene url"));
 		Assert.Equal(new Color(0, 0, 0, 0), material.color);
 		EngineHost.Frames(5);
 
@@ -390,13 +392,15 @@ public class ManagerTests : IDisposable
 		Assert.Same(UILayerManager.instance.GetLayer((int)UILayer.Type.Scene).transform, quad.transform.parent);
 		Texture shown = quad.GetComponent<RawImage>().texture;
 		Assert.Equal((64, 32), (shown.width, shown.height));
+		shown = quad.transform.parent.GetChild(1).GetComponent<RawImage>().texture;
+		Assert.Equal((Screen.width, Screen.height), (shown.width, shown.height));
 		VideoPlayer[] players = _starter.GetComponents<VideoPlayer>();
 		Assert.Same(texture, players[1].targetTexture);
 		Assert.Same(material.mainTexture, players[2].targetTexture);
 		Assert.Equal(Color.white, material.color);
 
 		EngineHost.Frames(20);
-		Assert.Equal(new[] { "lua", "scene", "texture" }, _calls.OrderBy(c => c));
+		Assert.Equal(new[] { "lua", "scene", "scene url", "texture" }, _calls.OrderBy(c => c));
 		Assert.Null(EngineHost.FindActive("SceneMovie"));
 		Assert.Null(players[1].targetTexture);
 		Assert.Empty(_starter.GetComponents<VideoPlayer>());

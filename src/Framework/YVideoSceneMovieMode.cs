@@ -18,9 +18,10 @@ namespace Framework
         {
             videoPlayer.renderMode = VideoRenderMode.RenderTexture;
             var clip = videoPlayer.clip;
-            // A clip is required, because the temporary texture takes its width and height. Every
-            // Play must be paired with Stop, which returns this texture.
-            _tempTexture = RenderTexture.GetTemporary((int) clip.width, (int) clip.height);
+            // The temporary texture takes the clip's size, or the screen's for a url player (no clip), as
+            // the quad stretches over the scene layer. Every Play must be paired with Stop, which returns it.
+            _tempTexture = clip != null ? RenderTexture.GetTemporary((int) clip.width, (int) clip.height)
+                : RenderTexture.GetTemporary(Screen.width, Screen.height);
             videoPlayer.targetTexture = _tempTexture;
             
             _quad = new GameObject("SceneMovie", typeof(RectTransform));
