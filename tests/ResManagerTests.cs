@@ -175,12 +175,14 @@ public class ResManagerTests : IDisposable
 		Assert.Equal("text1", LoadNow(Url("t1.txt"), ResLoadType.WWW).GetText());
 		Assert.Equal("text7", LoadNow(Url("t7.txt"), ResLoadType.WWW).GetText());
 
-		// An error is reported, and the same url loads again once the file is there.
+		// An error is reported, and the same url loads again once the file is there; an earlier caller hears once.
+		ResManager.instance.Load(Url("late.txt"), ResLoadType.WWW, r => called.Add("late"));
 		Assert.NotNull(LoadNow(Url("late.txt"), ResLoadType.WWW).error);
 		_env.Write("app/late.txt", "now here");
 		YResource late = LoadNow(Url("late.txt"), ResLoadType.WWW);
 		Assert.Null(late.error);
 		Assert.Equal("now here", late.GetText());
+		Assert.Equal(new[] { "t2b", "late" }, called);
 	}
 
 	[Fact]

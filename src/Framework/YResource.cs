@@ -71,6 +71,9 @@ namespace Framework
 		{
 			isDone = false;
 			error = null;
+			// The listeners were told of the error: a new load calls only its own callers.
+			completeEvent = null;
+			_listenerCount = 0;
 		}
 
 		public void AddDependence(YResource resource)
