@@ -304,8 +304,16 @@ public class ManagerTests : IDisposable
 		Assert.All(s, a => Assert.False(a.isPlaying));
 		audio.SetBGMEnalbe(true);
 		Assert.True(s[0].isPlaying);
+		// Paused, a sound keeps its place and ends only once the game goes on.
+		EngineHost.Frames(1);
+		audio.PlaySound(Short, () => _calls.Add("short"));
+		EngineHost.Frames(5);
 		audio.SetIsPause(true);
-		Assert.True(AudioListener.pause);
+		EngineHost.Frames(30);
+		Assert.Empty(_calls);
+		audio.SetIsPause(false);
+		EngineHost.Frames(15);
+		Assert.Equal(new[] { "short" }, _calls);
 	}
 
 	[Fact]

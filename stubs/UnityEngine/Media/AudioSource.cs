@@ -1,8 +1,8 @@
 // Stand-in of the Unity engine (UnityEngine): AudioSource and AudioListener playing blank placeholders.
 namespace UnityEngine
 {
-    // Plays nothing: "playing" lasts the clip's length in frame time (Time.realtimeSinceStartup, which the
-    // frame driver advances). Enabling plays the clip when playOnAwake is set; disabling stops it.
+    // Plays nothing: "playing" lasts the clip's length in the listener's clock (frame time, which the frame
+    // driver advances, standing still while paused). Enabling plays the clip when playOnAwake is set; disabling stops it.
     public class AudioSource : Behaviour
     {
         bool _playing, _wasLive;
@@ -16,14 +16,14 @@ namespace UnityEngine
 
         float length => clip != null ? clip.length : 0f;
 
-        public bool isPlaying => _playing && (loop ? length > 0 : Time.realtimeSinceStartup - _start < length);
+        public bool isPlaying => _playing && (loop ? length > 0 : AudioListener.clock - _start < length);
 
         public void Play()
         {
             if (!isActiveAndEnabled)
                 return;
             _playing = true;
-            _start = Time.realtimeSinceStartup;
+            _start = AudioListener.clock;
         }
 
         public void Stop() => _playing = false;
@@ -50,7 +50,32 @@ namespace UnityEngine
 
     public class AudioListener : Behaviour
     {
-        // Stored only: the placeholders keep their frame-time clock.
-        public static bool pause { get; set; }
+        static bool _paused;
+        static float _pausedAt, _pausedFor;
+
+        // While paused the clock stands still, so playing sources keep their place and go on from it.
+        public static bool pause
+        {
+            get => _paused;
+            set
+            {
+                if (value == _paused)
+                    return;
+                _paused = value;
+                if (value)
+                    _pausedAt = Time.realtimeSinceStartup;
+                else
+                    _pausedFor += Time.realtimeSinceStartup - _pausedAt;
+            }
+        }
+
+        // Frame time less the time spent paused.
+        internal static float clock => (_paused ? _pausedAt : Time.realtimeSinceStartup) - _pausedFor;
+
+        internal static void ResetClock()
+        {
+            _paused = false;
+            _pausedFor = 0;
+        }
     }
 }

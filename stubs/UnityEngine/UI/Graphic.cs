@@ -212,7 +212,7 @@ namespace UnityEngine
         {
             UI.Graphic.s_Dirty.Clear();
             RenderTexture.ResetPool();
-            AudioListener.pause = false;
+            AudioListener.ResetClock();
             keyboardHeight = 0;
         }
     }
