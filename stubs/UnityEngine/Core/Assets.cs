@@ -24,18 +24,12 @@ namespace UnityEngine
             Array.Fill(_pixels, Color.white);
         }
 
-        public Color GetPixel(int x, int y)
-        {
-            x = Math.Clamp(x, 0, width - 1);
-            y = Math.Clamp(y, 0, height - 1);
-            return _pixels[y * width + x];
-        }
+        // Coordinates off the texture are clamped to its edge, for reading and writing alike.
+        int Index(int x, int y) => Math.Clamp(y, 0, height - 1) * width + Math.Clamp(x, 0, width - 1);
 
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x >= 0 && y >= 0 && x < width && y < height)
-                _pixels[y * width + x] = color;
-        }
+        public Color GetPixel(int x, int y) => _pixels[Index(x, y)];
+
+        public void SetPixel(int x, int y, Color color) => _pixels[Index(x, y)] = color;
 
         public Color[] GetPixels() => (Color[])_pixels.Clone();
 
