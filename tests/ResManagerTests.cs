@@ -221,6 +221,9 @@ public class ResManagerTests : IDisposable
 		lost.Decode(File.ReadAllText(_env.root + "/app/Res/assetPathData.txt"));
 		ResManager.instance.AddAssetBundleSetting(new ResDependenciesData(), lost);
 		Assert.NotNull(LoadNow("Assets/T/Lost.prefab", ResLoadType.AssetBudnle).error);
+		// So does data that is not a bundle.
+		_env.Write("app/Res/bad.ab", "asset Assets/T/Bad.prefab sprite\n");
+		Assert.StartsWith("Not an asset bundle", LoadNow(Url("Res/bad.ab"), ResLoadType.WWW).error);
 	}
 
 	[Fact]

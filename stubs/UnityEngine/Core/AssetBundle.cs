@@ -14,11 +14,20 @@ namespace UnityEngine
 
         AssetBundle(List<(string, Object)> assets) { _assets = assets; }
 
+        // Null for data that is no bundle: nothing, or data not in the plain asset form.
         public static AssetBundle LoadFromMemory(byte[] binary)
         {
             if (binary == null)
                 return null;
-            return new AssetBundle(PlainAssets.Parse(Encoding.UTF8.GetString(binary)));
+            try
+            {
+                List<(string, Object)> assets = PlainAssets.Parse(Encoding.UTF8.GetString(binary));
+                return assets.Count > 0 ? new AssetBundle(assets) : null;
+            }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)   // a line short of its fields
+            {
+                return null;
+            }
         }
 
         // name: the full asset path (case-insensitive) or its file name, with or without extension.
@@ -91,7 +100,11 @@ namespace UnityEngine
             {
                 string line = lines[i++];
                 if (!line.StartsWith("asset ", StringComparison.Ordinal))
+                {
+                    if (line.Trim().Length > 0)
+                        throw new FormatException("Text before the first asset line: " + line);
                     continue;
+                }
                 string[] f = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
                 string path = f[1], kind = f[2];
                 string name = Path.GetFileNameWithoutExtension(path);
