@@ -1,6 +1,4 @@
 // Stand-in of the Unity engine (UnityEngine.Video): VideoPlayer playing a blank placeholder, and its enums.
-using System;
-using System.IO;
 
 namespace UnityEngine.Video
 {
@@ -10,9 +8,9 @@ namespace UnityEngine.Video
     public enum VideoAudioOutputMode { AudioSource }
 
     // Draws nothing. Prepare completes at the player's next Update (prepareCompleted); a playing video
-    // counts one frame per Update and plays for its clip's length in frame time (a url: the length of the first
-    // video in the plain-form file a file:// url names, else 0), then stops. 'frame' keeps its last value when
-    // the video ends and goes back to 0 on Stop.
+    // counts one frame per Update and plays for its clip's length in frame time (a url: once read through WWW,
+    // file:// or http://, the length of the first video in its plain-form placeholder, else 0), then stops.
+    // 'frame' keeps its last value when the video ends and goes back to 0 on Stop.
     public class VideoPlayer : MonoBehaviour
     {
         public delegate void EventHandler(VideoPlayer source);
@@ -21,6 +19,7 @@ namespace UnityEngine.Video
 
         bool _preparing, _playing;
         float _time, _length;
+        WWW _urlRead;   // a url video's placeholder, still to be read
 
         public VideoSource source { get; set; }
         public string url { get; set; }
@@ -36,11 +35,9 @@ namespace UnityEngine.Video
         public long frame { get; private set; }
         public bool isPlaying => _playing;
 
-        static float UrlLength(string url)
+        static float UrlLength(WWW read)
         {
-            if (url == null || !url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) || !File.Exists(url.Substring(7)))
-                return 0f;
-            foreach (var (_, asset) in PlainAssets.Parse(File.ReadAllText(url.Substring(7))))
+            foreach (Object asset in read.assetBundle?.LoadAllAssets() ?? new Object[0])
             {
                 if (asset is VideoClip video)
                     return (float)video.length;
@@ -70,12 +67,15 @@ namespace UnityEngine.Video
             _playing = true;
             _time = 0;
             frame = 0;
-            _length = source == VideoSource.Url ? UrlLength(url) : clip != null ? (float)clip.length : 0f;
+            _urlRead = source == VideoSource.Url && url != null ? new WWW(url) : null;
+            _length = source != VideoSource.Url && clip != null ? (float)clip.length : 0f;
         }
 
         public void Stop()
         {
             _preparing = _playing = false;
+            _urlRead?.Dispose();
+            _urlRead = null;
             _time = 0;
             frame = 0;
         }
@@ -89,6 +89,13 @@ namespace UnityEngine.Video
             }
             else if (_playing)
             {
+                if (_urlRead != null)
+                {
+                    if (!_urlRead.isDone)
+                        return;
+                    _length = UrlLength(_urlRead);
+                    _urlRead = null;
+                }
                 frame++;
                 _time += Time.deltaTime;
                 if (_time >= _length)
