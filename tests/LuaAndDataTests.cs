@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using Core;
@@ -155,16 +156,22 @@ function Fail() Framework.ResVersion.New(1) end");
 view = {name = 'view'}
 function Main(s) end
 function OnEscape(self) print('escape', self.name) end
-function OnValue(self, v) print('value', self.name, v) end");
+function OnValue(self, v) print('value', self.name, v) end
+function OnBad(self, v) error('bad value') end");
 		LuaTable view = L.GetTable("view");
 		AppEventDispatcher.instance.AddListener(AppEvent.Escape, L.GetFunction("OnEscape"), view);
 		AppEventDispatcher.instance.AddListener(AppEvent.Escape, L.GetFunction("OnEscape"), view);
 		// Another handle of the same function and table removes one of the two.
 		AppEventDispatcher.instance.RemoveListener(AppEvent.Escape, L.GetFunction("OnEscape"), L.GetTable("view"));
 		AppEventDispatcher.instance.TriggerEscape();
+		// A tween whose Lua callback fails is logged once and dropped; the next one goes on.
+		DOTweenUtil.To(0f, 10f, 2f / Application.targetFrameRate, L.GetFunction("OnBad"), view);
 		DOTweenUtil.To(0f, 10f, 2f / Application.targetFrameRate, L.GetFunction("OnValue"), view);
 		EngineHost.Frames(3);
-		Assert.Equal(new[] { "escape\tview", "value\tview\t5.0", "value\tview\t10.0" }, Printed());
+		string[] lines = Printed();
+		Assert.Equal("escape\tview", lines[0]);
+		Assert.Contains("bad value", Assert.Single(lines, l => l.StartsWith("LuaException")));
+		Assert.Equal(new[] { "value\tview\t5.0", "value\tview\t10.0" }, lines.Where(l => l.StartsWith("value")));
 	}
 
 	[Fact]

@@ -39,12 +39,21 @@ namespace DG.Tweening
 
         internal static void Step(float deltaTime)
         {
-            // Tweens started by an onComplete begin on the next frame.
+            // Tweens started by an onComplete begin on the next frame. A tween whose setter or onComplete
+            // throws is logged and killed; the others go on.
             foreach (Tween tween in _tweens.ToArray())
             {
                 if (tween.active)
                 {
-                    tween.Step(deltaTime);
+                    try
+                    {
+                        tween.Step(deltaTime);
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.LogException(e);
+                        tween.Kill();
+                    }
                 }
             }
         }
