@@ -1,4 +1,4 @@
-// Stand-in of the Unity engine (UnityEngine): Debug (prints to the console, raises logMessageReceived for errors and exceptions) and LogType.
+// Stand-in of the Unity engine (UnityEngine): Debug (prints to the console, raises logMessageReceived for every log type) and LogType.
 using System;
 
 namespace UnityEngine
@@ -27,8 +27,7 @@ namespace UnityEngine
             string text = message?.ToString() ?? "Null";
             string prefix = type == LogType.Log || type == LogType.Exception ? "" : type + ": ";
             Console.WriteLine(prefix + text);
-            if (type == LogType.Error || type == LogType.Exception)
-                Application.RaiseLog(text, stackTrace ?? Environment.StackTrace, type);
+            Application.RaiseLog(text, stackTrace ?? Environment.StackTrace, type);
         }
     }
 }
