@@ -20,7 +20,7 @@ public class ResManagerTests : IDisposable
 		_env.Write("app/Res/assetPathData.txt", "{\"Assets/T/A.prefab\": \"view/a.ab\"}");
 		_env.Write("app/Res/dependenciesData.txt", "{\"view/a.ab\": [\"common/b.ab\"], \"common/b.ab\": [\"common/c.ab\"]}");
 		_env.Write("app/Res/addonPackageData.txt", "{\"story1\": \"1.0.0\"}");
-		_env.Write("app/Res/view/a.ab", "asset Assets/T/A.prefab prefab\n  Dialog/Text Text\n");
+		_env.Write("app/Res/view/a.ab", "# a comment line, as in the app's own bundles\nasset Assets/T/A.prefab prefab\n  Dialog/Text Text\n");
 		_env.Write("app/Res/common/b.ab", "asset Assets/T/B.txt text\n  b\n");
 		_env.Write("app/Res/common/c.ab", "asset Assets/T/C.txt text\n  app c\n");
 

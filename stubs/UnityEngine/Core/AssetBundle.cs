@@ -101,7 +101,7 @@ namespace UnityEngine
                 string line = lines[i++];
                 if (!line.StartsWith("asset ", StringComparison.Ordinal))
                 {
-                    if (line.Trim().Length > 0)
+                    if (line.Trim().Length > 0 && !line.StartsWith("#", StringComparison.Ordinal))
                         throw new FormatException("Text before the first asset line: " + line);
                     continue;
                 }
