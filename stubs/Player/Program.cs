@@ -1,5 +1,6 @@
 // Stand-in of the engine's player: what the engine does with the start scene (paths, main camera, Starter with its
-// splash prefab, frames at the target frame rate, the log), with taps typed on standard input as the touch input.
+// splash prefab, frames at the target frame rate, the log), with taps typed on standard input as the touch input
+// and the texts that come into view (dialogs, the splash) printed as the screen.
 // Usage: Player [--data DIR] [--local DIR] [--fast] [--frames N] [--until-main]
 //   --data: the app data (default: src/StreamingAssets above the program); --local: the writable folder
 //   (default: ./.player-data); --fast: 1 ms a frame instead of real time; --frames N: stop after N frames;
@@ -7,6 +8,7 @@
 //   of that name (e.g. Btn_Confirm).
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
@@ -14,6 +16,7 @@ using System.Threading;
 using Framework;
 using LuaInterface;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class Program
 {
@@ -69,6 +72,7 @@ public static class Program
         input.IsBackground = true;
         input.Start();
 
+        var shown = new HashSet<Text>();
         var clock = Stopwatch.StartNew();
         double due = 0;
         for (int frame = 0; frame < maxFrames && !Application.quitRequested; frame++)
@@ -84,6 +88,7 @@ public static class Program
             }
 
             EngineHost.Frame();
+            shown = ShowTexts(shown);
             if (untilMain && LuaMainRan())
             {
                 break;
@@ -107,6 +112,32 @@ public static class Program
 
         Console.WriteLine("Player: stopped after " + Time.frameCount + " frames");
         return 0;
+    }
+
+    // Prints each text that came into view with its object's path, once: a text stays shown until it leaves
+    // the view or is emptied, so later changes (the progress percentage) are not printed again.
+    private static HashSet<Text> ShowTexts(HashSet<Text> shown)
+    {
+        var visible = new HashSet<Text>();
+        foreach (GameObject go in EngineHost.ActiveObjects())
+        {
+            Text text = go.GetComponent<Text>();
+            if (text == null || !text.enabled || string.IsNullOrEmpty(text.text))
+            {
+                continue;
+            }
+            visible.Add(text);
+            if (!shown.Contains(text))
+            {
+                string path = go.name;
+                for (Transform t = go.transform.parent; t != null; t = t.parent)
+                {
+                    path = t.name + "/" + path;
+                }
+                Console.WriteLine("Player: shows " + path + ": " + text.text);
+            }
+        }
+        return visible;
     }
 
     // StartMain requires main.lua and calls its Main in one go, so a defined global Main means Main has run.

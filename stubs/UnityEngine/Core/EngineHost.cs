@@ -135,6 +135,9 @@ namespace UnityEngine
             }
         }
 
+        // The objects of the scene active in the hierarchy now (the player shows their texts).
+        public static List<GameObject> ActiveObjects() => _objects.FindAll(go => !go._destroyed && go.activeInHierarchy);
+
         public static GameObject FindActive(string name)
         {
             foreach (GameObject go in _objects)
