@@ -109,12 +109,12 @@ end
 function Fail() Framework.ResVersion.New(1) end");
 		string[] lines = Printed();
 		Assert.Equal(10, lines.Length);
-		Assert.StartsWith("false\tno overload for method takes '1' arguments", lines[0]);
-		Assert.Matches(@"^false\t.*bad argument #1 \(UnityEngine.Transform expected, got number\)", lines[1]);
+		Assert.StartsWith("false\ttakes 2 arguments, was given 1", lines[0]);
+		Assert.Matches(@"^false\t.*argument 1: UnityEngine.Transform wanted, number given", lines[1]);
 		// Errors from inside C# point at the script line that made the call.
 		Assert.Matches(@"^false\t.*main\.lua:10: .*(index|range)", lines[2]);
-		Assert.Matches(@"^false\t.*main\.lua:11: field or property resVersionCount is read-only", lines[3]);
-		Assert.Matches(@"^false\t.*main\.lua:12: bad argument #2 \(boolean expected, got nil\)", lines[4]);
+		Assert.Matches(@"^false\t.*main\.lua:11: cannot set resVersionCount", lines[3]);
+		Assert.Matches(@"^false\t.*main\.lua:12: argument 2: boolean wanted, nil given", lines[4]);
 		Assert.Matches(@"^false\t.*main\.lua:13: ", lines[5]);
 		Assert.Matches(@"^false\t.*invalid arguments to ctor method: Framework.Version.New", lines[6]);
 		Assert.Matches(@"^false\t.*main\.lua:15: attempt to index a nil value", lines[7]);

@@ -64,7 +64,7 @@ function T.module(name)
 	mods[#mods + 1] = p
 end
 function T.endmodule() mods[#mods] = nil end
-local function missing(k, s) return 'field or property ' .. tostring(k) .. (s == false and ' is read-only' or ' does not exist') end
+local function missing(k, s) return (s == false and 'cannot set ' or 'no member named ') .. tostring(k) end
 function T.class(name, base)
 	local cls, get, set = {}, {}, {}
 	local mt = {__gc = gc, __tostring = tostr, __cls = cls, [ERR] = true}
@@ -462,7 +462,7 @@ return T
 		{
 			if (_lua.PCall(nargs, nresults, top + 1) != LuaStatus.OK)
 			{
-				string msg = ToString(_lua, -1) ?? "error object is a " + _lua.TypeName(-1) + " value";
+				string msg = ToString(_lua, -1) ?? "Lua error with a " + _lua.TypeName(-1) + " for its message";
 				_lua.SetTop(top);
 				throw new LuaException(msg, true);
 			}

@@ -119,7 +119,7 @@ namespace LuaInterface
 			int n = Lua.FromIntPtr(L).GetTop();
 			if (n != count)
 			{
-				throw new LuaException(string.Format("no overload for method takes '{0}' arguments", n));
+				throw new LuaException(string.Format("takes {0} arguments, was given {1}", count, n));
 			}
 		}
 
@@ -133,7 +133,7 @@ namespace LuaInterface
 
 		internal static LuaException ArgError(Lua lua, int stackPos, string expected)
 		{
-			return new LuaException(string.Format("bad argument #{0} ({1} expected, got {2})",
+			return new LuaException(string.Format("argument {0}: {1} wanted, {2} given",
 				stackPos, expected, lua.TypeName(lua.Type(stackPos))));
 		}
 	}

@@ -102,8 +102,8 @@ namespace UnityEngine
             }
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                if (rc.m_Type0 != null && GetComponent(rc.m_Type0) == null)
-                    AddComponent(rc.m_Type0);
+                if (rc._required != null && GetComponent(rc._required) == null)
+                    AddComponent(rc._required);
             }
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(c);

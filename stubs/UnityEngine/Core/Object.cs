@@ -59,7 +59,7 @@ namespace UnityEngine
         public static Object Instantiate(Object original, Transform parent, bool worldPositionStays)
         {
             if (IsNull(original))
-                throw new ArgumentException("The Object you want to instantiate is null.");
+                throw new ArgumentException("Instantiate: no original to copy");
             GameObject srcGo = original as GameObject ?? (original as Component)?.gameObject;
             if (srcGo == null)
             {
@@ -173,7 +173,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0;
-        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+        internal readonly Type _required;
+        public RequireComponent(Type requiredComponent) { _required = requiredComponent; }
     }
 }

@@ -12,22 +12,22 @@ namespace UnityEngine.UI
     public abstract class Graphic : MonoBehaviour
     {
         // Graphics waiting for the frame driver's rebuild (EngineHost.Frame, after LateUpdate).
-        internal static readonly List<Graphic> s_Dirty = new List<Graphic>();
-        static Material s_DefaultMaterial;
+        internal static readonly List<Graphic> _dirty = new List<Graphic>();
+        static Material _defaultMaterial;
 
-        protected Material m_Material;
-        protected Color m_Color = Color.white;
+        Material _material;
+        Color _color = Color.white;
         bool _vertsDirty, _queued;
         VertexHelper _mesh;
 
         public virtual Color color
         {
-            get => m_Color;
+            get => _color;
             set
             {
-                if (m_Color == value)
+                if (_color == value)
                     return;
-                m_Color = value;
+                _color = value;
                 SetVerticesDirty();
             }
         }
@@ -36,20 +36,20 @@ namespace UnityEngine.UI
         {
             get
             {
-                if (s_DefaultMaterial == null)
-                    s_DefaultMaterial = new Material(Shader.Find("UI/Default"));
-                return s_DefaultMaterial;
+                if (_defaultMaterial == null)
+                    _defaultMaterial = new Material(Shader.Find("UI/Default"));
+                return _defaultMaterial;
             }
         }
 
         public virtual Material material
         {
-            get => m_Material != null ? m_Material : defaultMaterial;
+            get => _material != null ? _material : defaultMaterial;
             set
             {
-                if (m_Material == value)
+                if (_material == value)
                     return;
-                m_Material = value;
+                _material = value;
                 SetMaterialDirty();
             }
         }
@@ -88,7 +88,7 @@ namespace UnityEngine.UI
             if (_queued)
                 return;
             _queued = true;
-            s_Dirty.Add(this);
+            _dirty.Add(this);
         }
 
         // Graphic.OnEnable of the engine: everything dirty again.
@@ -146,8 +146,8 @@ namespace UnityEngine.UI
 
         internal static void RebuildDirty()
         {
-            Graphic[] dirty = s_Dirty.ToArray();
-            s_Dirty.Clear();
+            Graphic[] dirty = _dirty.ToArray();
+            _dirty.Clear();
             foreach (Graphic g in dirty)
             {
                 if (g != null)
@@ -210,7 +210,7 @@ namespace UnityEngine
         // Reset: forget the UI, render and media state the host set or the objects left.
         static partial void ResetMedia()
         {
-            UI.Graphic.s_Dirty.Clear();
+            UI.Graphic._dirty.Clear();
             RenderTexture.ResetPool();
             AudioListener.ResetClock();
             keyboardHeight = 0;
