@@ -78,8 +78,8 @@ namespace UnityEngine
         }
     }
 
-    // The plain asset form of DESIGN.md: "asset <path> <kind> <args...>" lines; a prefab is followed by
-    // "  <nodePath> <Component> ..." lines, a text by its lines indented by two spaces.
+    // The stand-in's plain asset form: "asset <path> <kind> <args...>" lines, '#' lines before them being
+    // comments; a prefab is followed by "  <nodePath> <Component> ..." lines, a text by its lines indented by two spaces.
     static class PlainAssets
     {
         internal static bool Matches(string path, string name)

@@ -11,10 +11,10 @@ namespace UnityEngine
         // Touches the host reports this frame (Input.touches).
         public static readonly List<Touch> touches = new List<Touch>();
 
-        // After LateUpdate, before the deferred destroys (H2: ticks media, rebuilds dirty Graphics).
+        // After LateUpdate, before the deferred destroys: rebuilds the dirty Graphics (UI/Graphic.cs).
         static partial void RebuildGraphics();
 
-        // At the end of Reset, after every object is gone (H2: clears its static state).
+        // At the end of Reset, after every object is gone: clears the UI, render and media state (UI/Graphic.cs).
         static partial void ResetMedia();
 
         static IEnumerable<MonoBehaviour> LiveBehaviours()
