@@ -36,7 +36,7 @@ namespace UnityEngine
         public void SetPixels(Color[] colors)
         {
             if (colors.Length != _pixels.Length)
-                throw new ArgumentException("Array size must be at least width*height");
+                throw new ArgumentException("SetPixels takes one color for each pixel");
             Array.Copy(colors, _pixels, colors.Length);
         }
 

@@ -29,7 +29,7 @@ namespace UnityEngine
                 }
                 catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
                 {
-                    _error = "Couldn't open file " + path;
+                    _error = "Cannot read " + path;
                 }
                 _isDone = true;
             }
@@ -39,7 +39,7 @@ namespace UnityEngine
             }
             else
             {
-                _error = "Unsupported URL: " + url;
+                _error = "Neither a file:// nor an http(s):// url: " + url;
                 _isDone = true;
             }
         }
