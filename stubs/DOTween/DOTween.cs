@@ -26,7 +26,7 @@ namespace DG.Tweening
             if (_driver == null)
             {
                 _tweens.Clear();
-                _driver = new GameObject("[DOTween]").AddComponent<TweenDriver>();
+                _driver = new GameObject("Tween driver").AddComponent<TweenDriver>();
             }
             _tweens.Add(tween);
             return tween;
