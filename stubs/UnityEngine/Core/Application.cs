@@ -38,9 +38,10 @@ namespace UnityEngine
             Console.WriteLine("Application.Quit");
         }
 
+        // The stack trace is taken only when someone listens.
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
-            logMessageReceived?.Invoke(condition, stackTrace, type);
+            logMessageReceived?.Invoke(condition, stackTrace ?? Environment.StackTrace, type);
         }
 
         internal static void ResetState()

@@ -27,7 +27,7 @@ namespace UnityEngine
             string text = message?.ToString() ?? "Null";
             string prefix = type == LogType.Log || type == LogType.Exception ? "" : type + ": ";
             Console.WriteLine(prefix + text);
-            Application.RaiseLog(text, stackTrace ?? Environment.StackTrace, type);
+            Application.RaiseLog(text, stackTrace, type);
         }
     }
 }
