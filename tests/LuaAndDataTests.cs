@@ -148,8 +148,13 @@ view = {name = 'view'}");
 		ClickTrigger click = ClickTrigger.Get(button.transform);
 		click.AddDownListener(on, null, "down");
 		click.AddClickListener(on, null, "click");
-		click.AddUpListener(on, null, "up");
+		click.AddUpListener(L.GetFunction("On"), null, "up");
 		click.RemoveUpListener(L.GetFunction("On"), null);
+		// A removed listener lets go of its Lua function.
+		LuaFunction removed = L.GetFunction("On");
+		ButtonTrigger.Get(button.transform).AddClickListener(removed, null, "removed");
+		ButtonTrigger.Get(button.transform).RemoveClickListener(L.GetFunction("On"), null);
+		Assert.Throws<LuaException>(() => removed.Call());
 		DragTrigger drag = button.AddComponent<DragTrigger>();
 		drag.AddBeginListener(on, view);
 		drag.AddEndListener(on, null, "end");

@@ -206,8 +206,8 @@ namespace Framework
 			{
 				_listLuaListener[i].Dispose();
 			}
-			_listLuaListener = null;
-			_listCsharpListener = null;
+			_listLuaListener.Clear();
+			_listCsharpListener.Clear();
 		}
 
 		/// <summary>
@@ -215,17 +215,14 @@ namespace Framework
 		/// </summary>
 		public void InvokeClickListener()
 		{
-			int length = _listLuaListener.Count;
-			for(int i = 0; i < length; i++)
+			// A copy is walked, so a listener may remove itself or another while the listeners run.
+			foreach(LuaListener listener in _listLuaListener.ToArray())
 			{
-				LuaListener listener = _listLuaListener[i];
 				listener.Invoke();
 			}
 
-			length = _listCsharpListener.Count;
-			for(int i = 0; i < length; i++)
+			foreach(UIClickListener listener in _listCsharpListener.ToArray())
 			{
-				UIClickListener listener = _listCsharpListener[i];
 				listener.Invoke();
 			}
 		}
@@ -248,6 +245,7 @@ namespace Framework
 			int index = FindLuaListener(callback, callObject);
 			if(index != -1)
 			{
+				_listLuaListener[index].Dispose();
 				_listLuaListener.RemoveAt(index);
 			}
 		}

@@ -35,8 +35,8 @@ namespace Framework
         }
 
         /// <summary>
-        /// Only the Lua listeners are disposed; the C# lists are just dropped. Every list is
-        /// nulled, so any Add or Remove call after destruction throws.
+        /// Only the Lua listeners are disposed; the C# lists are just emptied. A Remove call after
+        /// destruction finds nothing.
         /// </summary>
         private void OnDestroy()
         {
@@ -44,22 +44,22 @@ namespace Framework
             {
                 _listLuaDownListener[i].Dispose();
             }
-            _listLuaDownListener = null;
-            _listCsharpDownListener = null;
+            _listLuaDownListener.Clear();
+            _listCsharpDownListener.Clear();
 
             for (int i = 0; i < _listLuaUpListener.Count; ++i)
             {
                 _listLuaUpListener[i].Dispose();
             }
-            _listLuaUpListener = null;
-            _listCsharpUpListener = null;
+            _listLuaUpListener.Clear();
+            _listCsharpUpListener.Clear();
 
             for (int i = 0; i < _listLuaClickListener.Count; ++i)
             {
                 _listLuaClickListener[i].Dispose();
             }
-            _listLuaClickListener = null;
-            _listCsharpClickListener = null;
+            _listLuaClickListener.Clear();
+            _listCsharpClickListener.Clear();
         }
 
         /// <summary>
@@ -79,9 +79,12 @@ namespace Framework
         public void RemoveClickListener(LuaFunction callback, LuaTable callObject)
         {
             var index = FindLuaListener(_listLuaClickListener, callback, callObject);
-            // Removing here does not dispose the Lua listener; only OnDestroy disposes the ones
-            // still held.
-            if (index != -1) _listLuaClickListener.RemoveAt(index);
+            // Removing disposes the Lua listener; OnDestroy disposes the ones still held.
+            if (index != -1)
+            {
+                _listLuaClickListener[index].Dispose();
+                _listLuaClickListener.RemoveAt(index);
+            }
         }
         public void AddClickListener(Action<object[]> callback, params object[] args)
         {
@@ -114,7 +117,11 @@ namespace Framework
         public void RemoveDownListener(LuaFunction callback, LuaTable callObject)
         {
             var index = FindLuaListener(_listLuaDownListener, callback, callObject);
-            if (index != -1) _listLuaDownListener.RemoveAt(index);
+            if (index != -1)
+            {
+                _listLuaDownListener[index].Dispose();
+                _listLuaDownListener.RemoveAt(index);
+            }
         }
         public void AddDownListener(Action<object[]> callback, params object[] args)
         {
@@ -145,7 +152,11 @@ namespace Framework
         public void RemoveUpListener(LuaFunction callback, LuaTable callObject)
         {
             var index = FindLuaListener(_listLuaUpListener, callback, callObject);
-            if (index != -1) _listLuaUpListener.RemoveAt(index);
+            if (index != -1)
+            {
+                _listLuaUpListener[index].Dispose();
+                _listLuaUpListener.RemoveAt(index);
+            }
         }
         public void AddUpListener(Action<object[]> callback, params object[] args)
         {
@@ -165,19 +176,14 @@ namespace Framework
         // 事件响应
         public void OnPointerDown(PointerEventData eventData)
         {
-	        // The count is taken before the loop, so a listener that adds to this list during
-	        // dispatch is not called this time. One that removes from it can push the index past
-	        // the end and throw.
-	        int luaListenerCount = _listLuaDownListener.Count;
-			for (int i = 0; i < luaListenerCount; ++i)
+	        // A copy is walked, so a listener that adds to this list during dispatch is not called
+	        // this time, and one may remove itself or another.
+			foreach (var listener in _listLuaDownListener.ToArray())
 			{
-				var listener = _listLuaDownListener[i];
 				listener.Invoke(eventData);
 			}
-			int csharpListenerCount = _listCsharpDownListener.Count;
-			for (int i = 0; i < csharpListenerCount; ++i)
+			foreach (var listener in _listCsharpDownListener.ToArray())
 			{
-				var listener = _listCsharpDownListener[i];
 				listener.Invoke(eventData);
 			}
 		}
@@ -185,31 +191,23 @@ namespace Framework
         {
 	        // A click arrives from the event system only after both down and up have landed on
 	        // this object, so click listeners run after the up listeners.
-	        int luaListenerCount = _listLuaClickListener.Count;
-			for (int i = 0; i < luaListenerCount; ++i)
+			foreach (var listener in _listLuaClickListener.ToArray())
 			{
-				var listener = _listLuaClickListener[i];
 				listener.Invoke(eventData);
 			}
-			int csharpListenerCount = _listCsharpClickListener.Count;
-			for (int i = 0; i < csharpListenerCount; ++i)
+			foreach (var listener in _listCsharpClickListener.ToArray())
 			{
-				var listener = _listCsharpClickListener[i];
 				listener.Invoke(eventData);
 			}
 		}
         public void OnPointerUp(PointerEventData eventData)
         {
-	        int luaListenerCount = _listLuaUpListener.Count;
-			for (int i = 0; i < luaListenerCount; ++i)
+			foreach (var listener in _listLuaUpListener.ToArray())
 			{
-				var listener = _listLuaUpListener[i];
 				listener.Invoke(eventData);
 			}
-			int csharpListenerCount = _listCsharpUpListener.Count;
-			for (int i = 0; i < csharpListenerCount; ++i)
+			foreach (var listener in _listCsharpUpListener.ToArray())
 			{
-				var listener = _listCsharpUpListener[i];
 				listener.Invoke(eventData);
 			}
 		}

@@ -36,8 +36,8 @@ namespace Framework
 		}
 
         /// <summary>
-        /// Only the Lua listeners are disposed. Every list is nulled, so any Add or Remove call
-        /// after destruction throws.
+        /// Only the Lua listeners are disposed. Every list is emptied, so a Remove call after
+        /// destruction finds nothing.
         /// </summary>
         private void OnDestroy()
         {
@@ -45,22 +45,22 @@ namespace Framework
             {
                 _listLuaBeginListener[i].Dispose();
             }
-            _listLuaBeginListener = null;
-            _listCsharpBeginListener = null;
+            _listLuaBeginListener.Clear();
+            _listCsharpBeginListener.Clear();
 
             for (int i = 0; i < _listLuaDragListener.Count; ++i)
             {
                 _listLuaDragListener[i].Dispose();
             }
-            _listLuaDragListener = null;
-            _listCsharpDragListener = null;
+            _listLuaDragListener.Clear();
+            _listCsharpDragListener.Clear();
 
             for (int i = 0; i < _listLuaEndListener.Count; ++i)
             {
                 _listLuaEndListener[i].Dispose();
             }
-            _listLuaEndListener = null;
-            _listCsharpEndListener = null;
+            _listLuaEndListener.Clear();
+            _listCsharpEndListener.Clear();
         }
         /// <summary>
         /// ------Begin
@@ -79,8 +79,12 @@ namespace Framework
         public void RemoveBeginListener(LuaFunction callback, LuaTable callObject)
         {
             var index = FindLuaListener(_listLuaBeginListener, callback, callObject);
-            // Removing here does not dispose the Lua listener.
-            if (index != -1) _listLuaBeginListener.RemoveAt(index);
+            // Removing disposes the Lua listener.
+            if (index != -1)
+            {
+                _listLuaBeginListener[index].Dispose();
+                _listLuaBeginListener.RemoveAt(index);
+            }
         }
         public void AddBeginListener(Action<object[]> callback, params object[] args)
         {
@@ -113,7 +117,11 @@ namespace Framework
         public void RemoveDragListener(LuaFunction callback, LuaTable callObject)
         {
             var index = FindLuaListener(_listLuaDragListener, callback, callObject);
-            if (index != -1) _listLuaDragListener.RemoveAt(index);
+            if (index != -1)
+            {
+                _listLuaDragListener[index].Dispose();
+                _listLuaDragListener.RemoveAt(index);
+            }
         }
         public void AddDragListener(Action<object[]> callback, params object[] args)
         {
@@ -144,7 +152,11 @@ namespace Framework
         public void RemoveEndListener(LuaFunction callback, LuaTable callObject)
         {
             var index = FindLuaListener(_listLuaEndListener, callback, callObject);
-            if (index != -1) _listLuaEndListener.RemoveAt(index);
+            if (index != -1)
+            {
+                _listLuaEndListener[index].Dispose();
+                _listLuaEndListener.RemoveAt(index);
+            }
         }
         public void AddEndListener(Action<object[]> callback, params object[] args)
         {
@@ -175,49 +187,37 @@ namespace Framework
         }
         public void OnBeginDrag(PointerEventData eventData)
         {
-            // The count is taken before the loop, so a listener added during dispatch is not
-            // called this time. A removal during dispatch can throw.
-            int luaListenerCount = _listLuaBeginListener.Count;
-			for (int i = 0; i < luaListenerCount; ++i)
+            // A copy is walked, so a listener added during dispatch is not called this time, and
+            // one may remove itself or another.
+			foreach (var listener in _listLuaBeginListener.ToArray())
 			{
-				var listener = _listLuaBeginListener[i];
 				listener.Invoke(eventData);
 			}
-			int csharpListenerCount = _listCsharpBeginListener.Count;
-			for (int i = 0; i < csharpListenerCount; ++i)
+			foreach (var listener in _listCsharpBeginListener.ToArray())
 			{
-				var listener = _listCsharpBeginListener[i];
 				listener.Invoke(eventData);
 			}
 		}
         public void OnDrag(PointerEventData eventData)
         {
 			// This runs for every drag movement event, so listeners here should do little work.
-			int luaListenerCount = _listLuaDragListener.Count;
-			for (int i = 0; i < luaListenerCount; ++i)
+			foreach (var listener in _listLuaDragListener.ToArray())
 			{
-				var listener = _listLuaDragListener[i];
 				listener.Invoke(eventData);
 			}
-			int csharpListenerCount = _listCsharpDragListener.Count;
-			for (int i = 0; i < csharpListenerCount; ++i)
+			foreach (var listener in _listCsharpDragListener.ToArray())
 			{
-				var listener = _listCsharpDragListener[i];
 				listener.Invoke(eventData);
 			}
 		}
         public void OnEndDrag(PointerEventData eventData)
         {
-			int luaListenerCount = _listLuaEndListener.Count;
-			for (int i = 0; i < luaListenerCount; ++i)
+			foreach (var listener in _listLuaEndListener.ToArray())
 			{
-				var listener = _listLuaEndListener[i];
 				listener.Invoke(eventData);
 			}
-			int csharpListenerCount = _listCsharpEndListener.Count;
-			for (int i = 0; i < csharpListenerCount; ++i)
+			foreach (var listener in _listCsharpEndListener.ToArray())
 			{
-				var listener = _listCsharpEndListener[i];
 				listener.Invoke(eventData);
 			}
         }
