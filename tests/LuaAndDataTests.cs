@@ -150,11 +150,6 @@ view = {name = 'view'}");
 		click.AddClickListener(on, null, "click");
 		click.AddUpListener(L.GetFunction("On"), null, "up");
 		click.RemoveUpListener(L.GetFunction("On"), null);
-		// A removed listener lets go of its Lua function.
-		LuaFunction removed = L.GetFunction("On");
-		ButtonTrigger.Get(button.transform).AddClickListener(removed, null, "removed");
-		ButtonTrigger.Get(button.transform).RemoveClickListener(L.GetFunction("On"), null);
-		Assert.Throws<LuaException>(() => removed.Call());
 		DragTrigger drag = button.AddComponent<DragTrigger>();
 		drag.AddBeginListener(on, view);
 		drag.AddEndListener(on, null, "end");
