@@ -64,9 +64,9 @@ namespace Framework
 
 				if (progress != null)
 				{
-					// Reports the zero-based index. With 4 files the last report is 3 of 4, giving
-					// 0.75.
-					progress.SetProgress(i, total);
+					// Reports the files done so far. With 4 files the last report is 4 of 4, giving
+					// 1.
+					progress.SetProgress(i + 1, total);
 				}
 			}
 

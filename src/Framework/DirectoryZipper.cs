@@ -23,6 +23,7 @@ namespace Framework
             isDone = false;
             _sourcePath = sourcePath;
             _outputPath = outputPath;
+            progress = new DirectoryZipProgress();
         }
 
         /// <summary>
@@ -38,7 +39,6 @@ namespace Framework
         /// </summary>
         public void Start()
         {
-            var fileStream = new FileStream(_outputPath, FileMode.Create);
             var byteBuffer = new ByteBuffer();
             var paths = Directory.GetFiles(_sourcePath, "*.*", SearchOption.AllDirectories);
             var total = paths.Length;
@@ -63,11 +63,13 @@ namespace Framework
                 byteBuffer.WriteBytes(File.ReadAllBytes(path));
                 if (progress != null)
                 {
-                    progress.SetProgress(i, total);
+                    progress.SetProgress(i + 1, total);
                 }
             }
 
             var bytes = byteBuffer.ToBytes();
+            // The output is opened only once every source file has been read.
+            var fileStream = new FileStream(_outputPath, FileMode.Create);
             fileStream.Write(bytes, 0, bytes.Length);
             fileStream.Flush();
             fileStream.Close();

@@ -113,8 +113,9 @@ namespace Framework
             // the visible frame height, in pixels.
             using (AndroidJavaClass unityPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                AndroidJavaObject currentActivityObject = unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity").Get<AndroidJavaObject>("mUnityPlayer").Call<AndroidJavaObject>("getView");
-
+                using (AndroidJavaObject activity = unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity"))
+                using (AndroidJavaObject unityPlayer = activity.Get<AndroidJavaObject>("mUnityPlayer"))
+                using (AndroidJavaObject currentActivityObject = unityPlayer.Call<AndroidJavaObject>("getView"))
                 using (AndroidJavaObject rect = new AndroidJavaObject("android.graphics.Rect"))
                 {
                     currentActivityObject.Call("getWindowVisibleDisplayFrame", rect);
