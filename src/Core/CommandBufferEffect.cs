@@ -73,10 +73,10 @@ namespace Core
 
         public void Dispose()
         {
-            // Detach from the camera before clearing the buffer and nulling the reference.
+            // Detach from the camera before releasing the buffer and nulling the reference.
             Enable(false);
             OnDispose();
-            _commandBuffer.Clear();
+            _commandBuffer.Release();
             _commandBuffer = null;
             GameObject.Destroy(this);
         }

@@ -104,11 +104,16 @@ namespace Core
         #endregion
 
         /// <summary>
-        /// Destroys the materials created in Awake; base Dispose has already detached the buffer.
+        /// Gives the camera back its own target, returns the textures taken in Awake and destroys the
+        /// materials created there; base Dispose has already detached the buffer.
         /// </summary>
         protected override void OnDispose()
         {
             _listOutlineObject.Clear();
+
+            _camera.targetTexture = null;
+            RenderTexture.ReleaseTemporary(_textureRGB);
+            RenderTexture.ReleaseTemporary(_textureDepth);
 
             GameObject.Destroy(_matBlit);
             GameObject.Destroy(_matOutline);

@@ -19,6 +19,11 @@ namespace Core
             Application.logMessageReceived += OnLogMessage;
         }
 
+        void OnDestroy()
+        {
+            Application.logMessageReceived -= OnLogMessage;
+        }
+
         void OnLogMessage(string logString, string stackTrace, LogType type)
         {
             if (type == LogType.Exception || type == LogType.Error)

@@ -193,8 +193,9 @@ namespace Core
 
             
 
-            if (this.localPos.x > -Screen.width / 2 && this.localPos.x < Screen.width / 2 &&
-                this.localPos.y > -Screen.height / 2 && this.localPos.y < Screen.height / 2)
+            // Texture pixels, so the point is checked against the texture's size.
+            if (this.localPos.x > -mWidth / 2 && this.localPos.x < mWidth / 2 &&
+                this.localPos.y > -mHeight / 2 && this.localPos.y < mHeight / 2)
             {
                 // Scans a square of side 2*brushSize and keeps only points inside the circle. With
                 // 68 that is 18496 candidates, about 14527 inside.
@@ -202,7 +203,9 @@ namespace Core
                 {
                     for (int j = (int)this.localPos.y - brushSize; j < (int)this.localPos.y + brushSize; j++)
                     {
-                        if (Mathf.Pow((i - this.localPos.x), 2) + Mathf.Pow((j - this.localPos.y), 2) > Mathf.Pow(brushSize, 2))
+                        // Points of the brush off the texture are skipped, so nothing wraps to its other edge.
+                        if (Mathf.Pow((i - this.localPos.x), 2) + Mathf.Pow((j - this.localPos.y), 2) > Mathf.Pow(brushSize, 2) ||
+                            i + mWidth / 2 < 0 || i + mWidth / 2 >= mWidth || j + mHeight / 2 < 0 || j + mHeight / 2 >= mHeight)
                         {
                             continue;
                         }

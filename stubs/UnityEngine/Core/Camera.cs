@@ -68,6 +68,9 @@ namespace UnityEngine
         public void SetTargetBuffers(RenderBuffer colorBuffer, RenderBuffer depthBuffer)
         {
         }
+
+        // null: the camera renders to the screen again.
+        public RenderTexture targetTexture { get; set; }
     }
 
     public static class RectTransformUtility

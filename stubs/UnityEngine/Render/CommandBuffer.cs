@@ -40,6 +40,8 @@ namespace UnityEngine.Rendering
 
         public void Clear() => _commands.Clear();
 
+        public void Release() => _commands.Clear();
+
         public void GetTemporaryRT(int nameID, int width, int height, int depthBuffer, FilterMode filter) =>
             _commands.Add($"GetTemporaryRT #{nameID} {width}x{height} depth {depthBuffer} {filter}");
 
