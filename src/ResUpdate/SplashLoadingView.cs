@@ -80,7 +80,10 @@ namespace ResUpdate
             int current;
             int total;
             CalcLoaderProgressTotalProgress(out current, out total);
-            SetProgress(current, total);
+            if (total > 0)
+            {
+                SetProgress(current, total);
+            }
         }
 
         public void RemoveLoaderProgress(IResLoaderProgress loaderProgress)

@@ -33,6 +33,7 @@ namespace ResUpdate
         private void OnAnimEnd(string animation, EventObject eventObject)
         {
             ScheduleManager.instance.RemoveFrameListener(OnTimeOut);
+            (_context as ResUpdateContext).loadingView.armatureComponent.RemoveEventListener("loopComplete", OnAnimEnd);
             OnCompleted(Status.Success);
         }
     }

@@ -38,6 +38,14 @@ namespace DragonBones
             list.Add(listener);
         }
 
+        public void RemoveEventListener(string type, Action<string, EventObject> listener)
+        {
+            if (_listeners.TryGetValue(type, out var list))
+            {
+                list.Remove(listener);
+            }
+        }
+
         // Plays from its first frame; each loop end sends LOOP_COMPLETE.
         private void Update()
         {
