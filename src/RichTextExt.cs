@@ -189,8 +189,18 @@ public class RichTextExt : Text
         // 套上rich text 标签
         _outputText = string.Format(XmlFormat, text);
         // 解析标签
-        ParseTag();
-        // _outputText briefly held the wrapped XML; from here on it holds the converted rich text.
+        try
+        {
+            ParseTag();
+        }
+        catch (XmlException)
+        {
+            // Text that is no well-formed markup, e.g. plain text with a lone '&' or '<', is shown as
+            // written, with no tags. LoadXml throws before anything is appended.
+            _stringBuilder.Append(text);
+        }
+        // _outputText briefly held the wrapped XML; from here on it holds the converted rich text (or
+        // the text as written).
         _outputText = _stringBuilder.ToString();
     }
     private void ClearTagList()
