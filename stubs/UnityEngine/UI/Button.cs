@@ -27,11 +27,13 @@ namespace UnityEngine
         ScreenSpaceCamera
     }
 
-    // Stored settings only: nothing is drawn.
+    // Stored settings only: nothing is drawn. scaleFactor is what a Text under the canvas takes as its
+    // pixelsPerUnit; setting it dirties nothing.
     public sealed class Canvas : Behaviour
     {
         public RenderMode renderMode { get; set; }
         public Camera worldCamera { get; set; }
+        public float scaleFactor { get; set; } = 1;
     }
 }
 

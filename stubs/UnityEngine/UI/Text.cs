@@ -24,24 +24,35 @@ namespace UnityEngine
         public TextAnchor textAnchor;
         public Vector2 generationExtents;
         public Vector2 pivot;
+        public float scaleFactor;
     }
 
     // Monospace layout: each character (rich-text tags included) is a square cell of fontSize with four
     // vertices (top-left, top-right, bottom-right, bottom-left); '\n' gives an empty cell and starts a line;
-    // four closing vertices follow at the end. Positions are relative to the pivot of the extents.
+    // four closing vertices follow at the end. Positions are relative to the pivot of the extents. Layout
+    // is in pixels: font size and extents times scaleFactor. Populate with the same string and settings
+    // as the last time does nothing, and verts is then the same list, with whatever callers wrote into it.
     public class TextGenerator
     {
         readonly List<UIVertex> _verts = new List<UIVertex>();
+        bool _populated;
+        string _lastString;
+        TextGenerationSettings _lastSettings;
 
         public IList<UIVertex> verts => _verts;
 
         public bool Populate(string str, TextGenerationSettings settings)
         {
+            if (_populated && str == _lastString && settings.Equals(_lastSettings))
+                return true;
+            _populated = true;
+            _lastString = str;
+            _lastSettings = settings;
             _verts.Clear();
             str = str ?? "";
-            float cell = settings.fontSize;
+            float cell = settings.fontSize * settings.scaleFactor;
             string[] lines = str.Split('\n');
-            Vector2 ext = settings.generationExtents;
+            Vector2 ext = settings.generationExtents * settings.scaleFactor;
             Vector2 anchor = UI.Text.GetTextAnchorPivot(settings.textAnchor);
             float left = -settings.pivot.x * ext.x;
             float top = (1 - settings.pivot.y) * ext.y - (ext.y - lines.Length * cell) * (1 - anchor.y);
@@ -75,10 +86,10 @@ namespace UnityEngine
             int longest = 0;
             foreach (string line in (str ?? "").Split('\n'))
                 longest = Mathf.Max(longest, line.Length);
-            return longest * settings.fontSize;
+            return longest * settings.fontSize * settings.scaleFactor;
         }
 
-        public float GetPreferredHeight(string str, TextGenerationSettings settings) => (str ?? "").Split('\n').Length * settings.fontSize;
+        public float GetPreferredHeight(string str, TextGenerationSettings settings) => (str ?? "").Split('\n').Length * settings.fontSize * settings.scaleFactor;
     }
 }
 
@@ -141,7 +152,21 @@ namespace UnityEngine.UI
             get => _alignment;
         }
 
-        public float pixelsPerUnit => 1f;
+        // The placeholder font is dynamic: one generator pixel per screen pixel, so the scale factor of
+        // the nearest Canvas on this object or above it, or 1 with none.
+        public float pixelsPerUnit
+        {
+            get
+            {
+                for (Transform t = transform; t != null; t = t.parent)
+                {
+                    Canvas canvas = t.GetComponent<Canvas>();
+                    if (canvas != null)
+                        return canvas.scaleFactor;
+                }
+                return 1f;
+            }
+        }
 
         public TextGenerator cachedTextGenerator => _generator ?? (_generator = new TextGenerator());
         public TextGenerator cachedTextGeneratorForLayout => _layoutGenerator ?? (_layoutGenerator = new TextGenerator());
@@ -164,6 +189,7 @@ namespace UnityEngine.UI
                 textAnchor = alignment,
                 generationExtents = extents,
                 pivot = rectTransform != null ? rectTransform.pivot : new Vector2(0.5f, 0.5f),
+                scaleFactor = pixelsPerUnit,
             };
         }
 
@@ -184,6 +210,7 @@ namespace UnityEngine.UI
             for (int i = 0; i < verts.Count - 4; i++)
             {
                 quad[i & 3] = verts[i];
+                quad[i & 3].position *= 1 / pixelsPerUnit;
                 if ((i & 3) == 3)
                     toFill.AddUIVertexQuad(quad);
             }
