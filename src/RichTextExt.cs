@@ -432,7 +432,9 @@ public class RichTextExt : Text
         // 用于保留多少小数点
         Vector2 offsetWarp = PixelAdjustPoint(refPoint) - refPoint;
         // Apply the offset to the vertices
-        IList<UIVertex> verts = cachedTextGenerator.verts;
+        // A copy: for unchanged text and settings the generator hands back its own list again, which
+        // must keep the unscaled positions.
+        IList<UIVertex> verts = new List<UIVertex>(cachedTextGenerator.verts);
         float unitsPerPixel = 1 / pixelsPerUnit;
         // Last 4 verts are always a new line...
         int vertCount = verts.Count - 4;
