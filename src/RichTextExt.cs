@@ -529,6 +529,8 @@ public class RichTextExt : Text
 
             // 算出InfoTag的位置
             UIVertex first = listVertex[vertexStart];
+            // From generator pixels into units, as OnPopulateMesh scales the mesh.
+            first.position *= 1 / pixelsPerUnit;
             // Offsets from the first vertex: half the size to the right and three quarters of the
             // size down. Size 40 gives (+20, -30).
             info.position = new Vector2(first.position.x + info.size * 0.5f, first.position.y - info.size * 0.5f - info.size * 0.25f);
