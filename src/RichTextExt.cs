@@ -239,13 +239,16 @@ public class RichTextExt : Text
     }
     private void ParseNode(XmlNode node)
     {
-        // Every element other than the root must be one of the names registered in GetParser; any
-        // other name gets a null parser.
+        // Elements other than the root are parsed by the names registered in GetParser; any other
+        // name gets a null parser, and only its children are parsed, so its text shows without the tag.
         if (node.Name != IgnoreNode)
         {
             // 解析该节点
             var parser = GetParser(node);
-            parser(node, _stringBuilder);
+            if (parser != null)
+                parser(node, _stringBuilder);
+            else
+                ParseChildNodes(node);
         }
         else
         {
