@@ -316,14 +316,14 @@ public class RichTextExt : Text
         SpriteTagInfo info = _listSpriteTag[count];
         info.startIndex = stringBuilder.Length;
 
-        // type, value and size are all required; size is parsed with float.Parse under the current
-        // culture.
+        // type, value and size are all required; size is parsed with float.Parse under the invariant
+        // culture, as written in the markup.
         var typeAttribute = node.Attributes.GetNamedItem("type");
         info.type = typeAttribute.Value;
         var valueAttribute = node.Attributes.GetNamedItem("value");
         info.value = valueAttribute.Value;
         var sizeAttribute = node.Attributes.GetNamedItem("size");
-        info.size = float.Parse(sizeAttribute.Value);
+        info.size = float.Parse(sizeAttribute.Value, System.Globalization.CultureInfo.InvariantCulture);
         // The whole quad element is copied into the output so the text generator reserves its
         // slot. The recorded range spans that copied text.
         stringBuilder.Append(node.OuterXml);
