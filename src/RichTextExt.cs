@@ -189,8 +189,18 @@ public class RichTextExt : Text
         // 套上rich text 标签
         _outputText = string.Format(XmlFormat, text);
         // 解析标签
-        ParseTag();
-        // _outputText briefly held the wrapped XML; from here on it holds the converted rich text.
+        try
+        {
+            ParseTag();
+        }
+        catch (XmlException)
+        {
+            // Text that is no well-formed markup, e.g. plain text with a lone '&' or '<', is shown as
+            // written, with no tags. LoadXml throws before anything is appended.
+            _stringBuilder.Append(text);
+        }
+        // _outputText briefly held the wrapped XML; from here on it holds the converted rich text (or
+        // the text as written).
         _outputText = _stringBuilder.ToString();
     }
     private void ClearTagList()
@@ -229,13 +239,16 @@ public class RichTextExt : Text
     }
     private void ParseNode(XmlNode node)
     {
-        // Every element other than the root must be one of the names registered in GetParser; any
-        // other name gets a null parser.
+        // Elements other than the root are parsed by the names registered in GetParser; any other
+        // name gets a null parser, and only its children are parsed, so its text shows without the tag.
         if (node.Name != IgnoreNode)
         {
             // 解析该节点
             var parser = GetParser(node);
-            parser(node, _stringBuilder);
+            if (parser != null)
+                parser(node, _stringBuilder);
+            else
+                ParseChildNodes(node);
         }
         else
         {
@@ -303,14 +316,14 @@ public class RichTextExt : Text
         SpriteTagInfo info = _listSpriteTag[count];
         info.startIndex = stringBuilder.Length;
 
-        // type, value and size are all required; size is parsed with float.Parse under the current
-        // culture.
+        // type, value and size are all required; size is parsed with float.Parse under the invariant
+        // culture, as written in the markup.
         var typeAttribute = node.Attributes.GetNamedItem("type");
         info.type = typeAttribute.Value;
         var valueAttribute = node.Attributes.GetNamedItem("value");
         info.value = valueAttribute.Value;
         var sizeAttribute = node.Attributes.GetNamedItem("size");
-        info.size = float.Parse(sizeAttribute.Value);
+        info.size = float.Parse(sizeAttribute.Value, System.Globalization.CultureInfo.InvariantCulture);
         // The whole quad element is copied into the output so the text generator reserves its
         // slot. The recorded range spans that copied text.
         stringBuilder.Append(node.OuterXml);
@@ -422,7 +435,9 @@ public class RichTextExt : Text
         // 用于保留多少小数点
         Vector2 offsetWarp = PixelAdjustPoint(refPoint) - refPoint;
         // Apply the offset to the vertices
-        IList<UIVertex> verts = cachedTextGenerator.verts;
+        // A copy: for unchanged text and settings the generator hands back its own list again, which
+        // must keep the unscaled positions.
+        IList<UIVertex> verts = new List<UIVertex>(cachedTextGenerator.verts);
         float unitsPerPixel = 1 / pixelsPerUnit;
         // Last 4 verts are always a new line...
         int vertCount = verts.Count - 4;
@@ -517,6 +532,8 @@ public class RichTextExt : Text
 
             // 算出InfoTag的位置
             UIVertex first = listVertex[vertexStart];
+            // From generator pixels into units, as OnPopulateMesh scales the mesh.
+            first.position *= 1 / pixelsPerUnit;
             // Offsets from the first vertex: half the size to the right and three quarters of the
             // size down. Size 40 gives (+20, -30).
             info.position = new Vector2(first.position.x + info.size * 0.5f, first.position.y - info.size * 0.5f - info.size * 0.25f);
