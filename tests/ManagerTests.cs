@@ -449,6 +449,30 @@ public class ManagerTests : IDisposable
 		Assert.Equal(new[] { "cs" }, _calls);
 	}
 
+	[Fact]
+	public void Video_APlayerDisabledAndEnabled_StopsAndRestartsItsPlayAndScene()
+	{
+		Boot(false);
+		var holder = new GameObject("Video");
+		var player = new YVideoPlayer();
+		player.Retain(holder);
+		player.SetRenderMode(YVideoRenderMode.SceneMovie);
+		player.Play(Video);
+		EngineHost.Frames(3);
+		Assert.True(holder.GetComponent<VideoPlayer>().isPlaying);
+
+		// Disabled while playing, then stopped: its scene texture goes back to the pool once, so the
+		// next two scene videos each get their own.
+		player.SetEnable(false);
+		VideoManager.instance.PlaySceneVideoFile(Video);
+		player.Stop();
+		VideoManager.instance.PlaySceneVideoFile(Video + "2");
+		EngineHost.Frames(3);
+		Transform layer = UILayerManager.instance.GetLayer((int)UILayer.Type.Scene).transform;
+		Assert.Equal(2, layer.childCount);
+		Assert.NotSame(layer.GetChild(0).GetComponent<RawImage>().texture, layer.GetChild(1).GetComponent<RawImage>().texture);
+	}
+
 	// ---- GCManager ----
 
 	[Fact]

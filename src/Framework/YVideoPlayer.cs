@@ -21,6 +21,7 @@ namespace Framework
         private IYVideoRenderMode _renderer;
         private object[] _playArgs;
         private Coroutine _coroutine;
+        private bool _isRendering; // _renderer has been played and not yet stopped
 
         /// <summary>
         /// args[0] must be a GameObject. With playOnAwake off, playback starts only through Prepare
@@ -94,11 +95,13 @@ namespace Framework
         /// </summary>
         public void Stop()
         {
-            if (_renderer != null)
+            // SetEnable(false) may have stopped the renderer already, and a renderer is stopped once.
+            if (_isRendering)
             {
                 _renderer.Stop(_videoPlayer);
-                _renderer = null;
+                _isRendering = false;
             }
+            _renderer = null;
             
             _videoPlayer.Stop();
             _audioSource.Stop();
@@ -219,6 +222,7 @@ namespace Framework
                 if (!_videoPlayer.isPlaying)
                 {
                     _renderer.Play(_videoPlayer);
+                    _isRendering = true;
                     _videoPlayer.Prepare();
                 }
             }
@@ -227,6 +231,7 @@ namespace Framework
                 if (_videoPlayer.isPlaying)
                 {
                     _renderer.Stop(_videoPlayer);
+                    _isRendering = false;
                     _videoPlayer.Stop();
                     _audioSource.Stop();
                 }
