@@ -456,6 +456,8 @@ public class ManagerTests : IDisposable
 		var holder = new GameObject("Video");
 		var player = new YVideoPlayer();
 		player.Retain(holder);
+		player.SetEnable(false);
+		player.SetEnable(true); // nothing played yet: nothing to start
 		player.SetRenderMode(YVideoRenderMode.SceneMovie);
 		player.Play(Video);
 		EngineHost.Frames(3);
@@ -467,6 +469,7 @@ public class ManagerTests : IDisposable
 		VideoManager.instance.PlaySceneVideoFile(Video);
 		player.Stop();
 		VideoManager.instance.PlaySceneVideoFile(Video + "2");
+		player.SetEnable(true); // stopped: nothing to start
 		EngineHost.Frames(3);
 		Transform layer = UILayerManager.instance.GetLayer((int)UILayer.Type.Scene).transform;
 		Assert.Equal(2, layer.childCount);

@@ -219,7 +219,8 @@ namespace Framework
         {
             if (_enable)
             {
-                if (!_videoPlayer.isPlaying)
+                // No renderer before the first Play or after Stop: nothing to start.
+                if (_renderer != null && !_videoPlayer.isPlaying)
                 {
                     _renderer.Play(_videoPlayer);
                     _isRendering = true;
