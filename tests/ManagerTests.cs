@@ -459,9 +459,18 @@ public class ManagerTests : IDisposable
 		player.SetEnable(false);
 		player.SetEnable(true); // nothing played yet: nothing to start
 		player.SetRenderMode(YVideoRenderMode.SceneMovie);
+
+		// Disabled while preparing: it neither plays nor shows until enabled again.
 		player.Play(Video);
+		player.SetEnable(false);
 		EngineHost.Frames(3);
-		Assert.True(holder.GetComponent<VideoPlayer>().isPlaying);
+		VideoPlayer videoPlayer = holder.GetComponent<VideoPlayer>();
+		Assert.False(videoPlayer.isPlaying);
+		Assert.Null(EngineHost.FindActive("SceneMovie"));
+		player.SetEnable(true);
+		EngineHost.Frames(3);
+		Assert.True(videoPlayer.isPlaying);
+		Assert.NotNull(EngineHost.FindActive("SceneMovie"));
 
 		// Disabled while playing, then stopped: its scene texture goes back to the pool once, so the
 		// next two scene videos each get their own.

@@ -229,7 +229,8 @@ namespace Framework
             }
             else
             {
-                if (_videoPlayer.isPlaying)
+                // A preparing or ended video holds its renderer too; Stop drops a pending preparation.
+                if (_isRendering)
                 {
                     _renderer.Stop(_videoPlayer);
                     _isRendering = false;
