@@ -406,6 +406,11 @@ public class ManagerTests : IDisposable
 		Assert.Same(texture, players[1].targetTexture);
 		Assert.Same(material.mainTexture, players[2].targetTexture);
 		Assert.Equal(Color.white, material.color);
+		// Files and urls alike play their sound through their AudioSource, which the manager's volume and mute reach.
+		video.SetVolume(0.5f);
+		video.SetMute(true);
+		Assert.All(players, p => Assert.Equal((VideoAudioOutputMode.AudioSource, 0.5f, true),
+			(p.audioOutputMode, p.GetTargetAudioSource(0)?.volume ?? 1f, p.GetTargetAudioSource(0)?.mute ?? false)));
 
 		EngineHost.Frames(20);
 		Assert.Equal(new[] { "lua", "scene", "scene url", "texture" }, _calls.OrderBy(c => c));

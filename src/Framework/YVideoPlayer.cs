@@ -80,6 +80,9 @@ namespace Framework
                 {
                     _videoPlayer.source = VideoSource.Url;
                     _videoPlayer.url = _pathVideo;
+                    _videoPlayer.audioOutputMode = VideoAudioOutputMode.AudioSource;
+                    _videoPlayer.EnableAudioTrack(_audioTrackIndex, true);
+                    _videoPlayer.SetTargetAudioSource(_audioTrackIndex, _audioSource);
                     UpdatePlayerEnable();
                 }
                 else

@@ -5,12 +5,14 @@ namespace UnityEngine.Video
     public enum VideoSource { VideoClip, Url }
     public enum VideoRenderMode { CameraNearPlane, RenderTexture }
     public enum VideoAspectRatio { FitVertically }
-    public enum VideoAudioOutputMode { AudioSource }
+    public enum VideoAudioOutputMode { None, AudioSource, Direct }
 
     // Draws nothing. Prepare completes at the player's next Update (prepareCompleted); a playing video
     // counts one frame per Update and plays for its clip's length in frame time (a url: once read through WWW,
     // file:// or http://, the length of the first video in its plain-form placeholder, else 0), then stops.
     // 'frame' keeps its last value when the video ends and goes back to 0 on Stop.
+    // A video's sound goes out directly by default; only in AudioSource output mode does a track go through
+    // the AudioSource set for it (SetTargetAudioSource), whose volume and mute then apply.
     public class VideoPlayer : MonoBehaviour
     {
         public delegate void EventHandler(VideoPlayer source);
@@ -20,6 +22,7 @@ namespace UnityEngine.Video
         bool _preparing, _playing;
         float _time, _length;
         WWW _urlRead;   // a url video's placeholder, still to be read
+        AudioSource[] _targetSources = new AudioSource[0];  // by track
 
         public VideoSource source { get; set; }
         public string url { get; set; }
@@ -27,7 +30,7 @@ namespace UnityEngine.Video
         public bool playOnAwake { get; set; } = true;
         public bool waitForFirstFrame { get; set; } = true;
         public VideoAspectRatio aspectRatio { get; set; }
-        public VideoAudioOutputMode audioOutputMode { get; set; }
+        public VideoAudioOutputMode audioOutputMode { get; set; } = VideoAudioOutputMode.Direct;
         public VideoRenderMode renderMode { get; set; }
         public RenderTexture targetTexture { get; set; }
         public Camera targetCamera { get; set; }
@@ -51,6 +54,14 @@ namespace UnityEngine.Video
 
         public void SetTargetAudioSource(ushort trackIndex, AudioSource source)
         {
+            if (trackIndex >= _targetSources.Length)
+                System.Array.Resize(ref _targetSources, trackIndex + 1);
+            _targetSources[trackIndex] = source;
+        }
+
+        public AudioSource GetTargetAudioSource(ushort trackIndex)
+        {
+            return trackIndex < _targetSources.Length ? _targetSources[trackIndex] : null;
         }
 
         public void Prepare()
