@@ -406,6 +406,11 @@ public class ManagerTests : IDisposable
 		Assert.Same(texture, players[1].targetTexture);
 		Assert.Same(material.mainTexture, players[2].targetTexture);
 		Assert.Equal(Color.white, material.color);
+		// Files and urls alike play their sound through their AudioSource, which the manager's volume and mute reach.
+		video.SetVolume(0.5f);
+		video.SetMute(true);
+		Assert.All(players, p => Assert.Equal((VideoAudioOutputMode.AudioSource, 0.5f, true),
+			(p.audioOutputMode, p.GetTargetAudioSource(0)?.volume ?? 1f, p.GetTargetAudioSource(0)?.mute ?? false)));
 
 		EngineHost.Frames(20);
 		Assert.Equal(new[] { "lua", "scene", "scene url", "texture" }, _calls.OrderBy(c => c));
@@ -447,6 +452,42 @@ public class ManagerTests : IDisposable
 		}
 		video.PlayFullScreenVideoFile("Video/Other", cs);
 		Assert.Equal(new[] { "cs" }, _calls);
+	}
+
+	[Fact]
+	public void Video_APlayerDisabledAndEnabled_StopsAndRestartsItsPlayAndScene()
+	{
+		Boot(false);
+		var holder = new GameObject("Video");
+		var player = new YVideoPlayer();
+		player.Retain(holder);
+		player.SetEnable(false);
+		player.SetEnable(true); // nothing played yet: nothing to start
+		player.SetRenderMode(YVideoRenderMode.SceneMovie);
+
+		// Disabled while preparing: it neither plays nor shows until enabled again.
+		player.Play(Video);
+		player.SetEnable(false);
+		EngineHost.Frames(3);
+		VideoPlayer videoPlayer = holder.GetComponent<VideoPlayer>();
+		Assert.False(videoPlayer.isPlaying);
+		Assert.Null(EngineHost.FindActive("SceneMovie"));
+		player.SetEnable(true);
+		EngineHost.Frames(3);
+		Assert.True(videoPlayer.isPlaying);
+		Assert.NotNull(EngineHost.FindActive("SceneMovie"));
+
+		// Disabled while playing, then stopped: its scene texture goes back to the pool once, so the
+		// next two scene videos each get their own.
+		player.SetEnable(false);
+		VideoManager.instance.PlaySceneVideoFile(Video);
+		player.Stop();
+		VideoManager.instance.PlaySceneVideoFile(Video + "2");
+		player.SetEnable(true); // stopped: nothing to start
+		EngineHost.Frames(3);
+		Transform layer = UILayerManager.instance.GetLayer((int)UILayer.Type.Scene).transform;
+		Assert.Equal(2, layer.childCount);
+		Assert.NotSame(layer.GetChild(0).GetComponent<RawImage>().texture, layer.GetChild(1).GetComponent<RawImage>().texture);
 	}
 
 	// ---- GCManager ----

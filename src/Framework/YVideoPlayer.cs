@@ -21,6 +21,7 @@ namespace Framework
         private IYVideoRenderMode _renderer;
         private object[] _playArgs;
         private Coroutine _coroutine;
+        private bool _isRendering; // _renderer has been played and not yet stopped
 
         /// <summary>
         /// args[0] must be a GameObject. With playOnAwake off, playback starts only through Prepare
@@ -79,6 +80,9 @@ namespace Framework
                 {
                     _videoPlayer.source = VideoSource.Url;
                     _videoPlayer.url = _pathVideo;
+                    _videoPlayer.audioOutputMode = VideoAudioOutputMode.AudioSource;
+                    _videoPlayer.EnableAudioTrack(_audioTrackIndex, true);
+                    _videoPlayer.SetTargetAudioSource(_audioTrackIndex, _audioSource);
                     UpdatePlayerEnable();
                 }
                 else
@@ -94,11 +98,13 @@ namespace Framework
         /// </summary>
         public void Stop()
         {
-            if (_renderer != null)
+            // SetEnable(false) may have stopped the renderer already, and a renderer is stopped once.
+            if (_isRendering)
             {
                 _renderer.Stop(_videoPlayer);
-                _renderer = null;
+                _isRendering = false;
             }
+            _renderer = null;
             
             _videoPlayer.Stop();
             _audioSource.Stop();
@@ -216,17 +222,21 @@ namespace Framework
         {
             if (_enable)
             {
-                if (!_videoPlayer.isPlaying)
+                // No renderer before the first Play or after Stop: nothing to start.
+                if (_renderer != null && !_videoPlayer.isPlaying)
                 {
                     _renderer.Play(_videoPlayer);
+                    _isRendering = true;
                     _videoPlayer.Prepare();
                 }
             }
             else
             {
-                if (_videoPlayer.isPlaying)
+                // A preparing or ended video holds its renderer too; Stop drops a pending preparation.
+                if (_isRendering)
                 {
                     _renderer.Stop(_videoPlayer);
+                    _isRendering = false;
                     _videoPlayer.Stop();
                     _audioSource.Stop();
                 }
