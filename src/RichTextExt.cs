@@ -47,6 +47,10 @@ public class RichTextExt : Text
     /// Name that XmlNode reports for text content.
     /// </summary>
     private static readonly string TextNode = "#text";
+    /// <summary>
+    /// Name that XmlNode reports for text of spaces and line breaks alone, e.g. between two tags.
+    /// </summary>
+    private static readonly string WhitespaceNode = "#whitespace";
     private static readonly string SpriteNode = "quad";
     private static readonly string HrefNode = "a";
     private static readonly string UnderlineNode = "u";
@@ -233,6 +237,8 @@ public class RichTextExt : Text
         var doc = new XmlDocument();
         // No external resources are resolved while loading the markup.
         doc.XmlResolver = null;
+        // Spaces and line breaks between tags are text too.
+        doc.PreserveWhitespace = true;
         doc.LoadXml(_outputText);
         var node = doc.ChildNodes[0];
         ParseNode(node);
@@ -399,6 +405,7 @@ public class RichTextExt : Text
             mapType2parser.Add(ItalicsNode, ParseItalicsNode);
             mapType2parser.Add(FontNode, ParseFontNode);
             mapType2parser.Add(TextNode, ParseTextNode);
+            mapType2parser.Add(WhitespaceNode, ParseTextNode);
             mapType2parser.Add(UnderlineNode, ParseUnderlineNode);
             mapType2parser.Add(HrefNode, ParseHrefNode);
             mapType2parser.Add(SpriteNode, ParseSpriteNode);
