@@ -370,13 +370,13 @@ namespace Framework
                         var tmpNode = node;
                         node = node.Next;
 
-                        _linkedBottom.RemoveFirst();
-                        _linkedTop.AddLast(tmpNode);
                         if (IsValueInLimit(tmpNode.Value.value))
                         {
                             Debug.Log(tmpNode.Value.value);
                             break;
                         }
+                        _linkedBottom.RemoveFirst();
+                        _linkedTop.AddLast(tmpNode);
                     }
                 }
             }
