@@ -342,13 +342,15 @@ namespace Framework
         {
             // Re-centers without moving anything. It first walks upward to the nearest allowed
             // value, then downward when none is found above, for example from day 31 down to 30
-            // when the limit is 30. The snap tween does the visible move.
+            // when the limit is 30. The snap tween does the visible move. The walks leave a cell
+            // above the center and one below it, which the tween's scrolling needs; when no cell
+            // between them is allowed, the cells are given values again from the nearest limit.
             var value = _linkedBottom.First.Value.value;
             if(!IsValueInLimit(value))
             {
                 bool hasChanged = false;
                 var node = _linkedTop.Last;
-                while(node != null)
+                while(node.Previous != null)
                 {
                     var tmpNode = node;
                     node = node.Previous;
@@ -365,7 +367,7 @@ namespace Framework
                 if(!hasChanged)
                 {
                     node = _linkedBottom.First;
-                    while (node != null)
+                    while (node.Next.Next != null)
                     {
                         var tmpNode = node;
                         node = node.Next;
@@ -373,11 +375,19 @@ namespace Framework
                         if (IsValueInLimit(tmpNode.Value.value))
                         {
                             Debug.Log(tmpNode.Value.value);
+                            hasChanged = true;
                             break;
                         }
                         _linkedBottom.RemoveFirst();
                         _linkedTop.AddLast(tmpNode);
                     }
+                }
+                if(!hasChanged)
+                {
+                    // The value the wheel had stays the one the event compares against.
+                    var lastValue = _currentValue;
+                    ResetCurrentValue(value < _limitMinValue ? _limitMinValue : _limitMaxValue);
+                    _currentValue = lastValue;
                 }
             }
         }
