@@ -5,7 +5,7 @@ namespace UnityEngine.Video
     public enum VideoSource { VideoClip, Url }
     public enum VideoRenderMode { CameraNearPlane, RenderTexture }
     public enum VideoAspectRatio { FitVertically }
-    public enum VideoAudioOutputMode { None, AudioSource, Direct }
+    public enum VideoAudioOutputMode { AudioSource, Direct }
 
     // Draws nothing. Prepare completes at the player's next Update (prepareCompleted); a playing video
     // counts one frame per Update and plays for its clip's length in frame time (a url: once read through WWW,
