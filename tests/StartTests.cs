@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 1-8: the start chain through Starter, as the player runs it, up to the Lua main script; job 32: its dialogs.
+// The start chain through Starter, as the player runs it, up to the Lua main script, and its update dialogs.
 public class StartTests : IDisposable
 {
 	private readonly TestEnv _env = new TestEnv();
