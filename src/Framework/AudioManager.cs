@@ -276,15 +276,15 @@ namespace Framework
             // 检测是否有音效播放完成
             for (int i = _listPlayingAudioSound.Count - 1; i >= 0; --i)
             {
-                AudioPlayer animationSound = _listPlayingAudioSound[i];
-                if (!animationSound.IsPlaying())
+                AudioPlayer audioSound = _listPlayingAudioSound[i];
+                if (!audioSound.IsPlaying())
                 {
-                    string path = animationSound.GetAudioPath();
+                    string path = audioSound.GetAudioPath();
                     if (path != null)
                     {
                         _listCompleteAudioPath.Add(path);
                     }
-                    ReleaseAudioSound(animationSound);
+                    ReleaseAudioSound(audioSound);
                     _listPlayingAudioSound.RemoveAt(i);
                 }
             }
@@ -358,18 +358,18 @@ namespace Framework
         /// </summary>
         private void CheckStopSound(String path)
         {
-            var i = 0;
+            var listenerCount = 0;
             List<Action> listAction;
             if (_mapPath2csListener.TryGetValue(path, out listAction))
             {
-                i += listAction.Count;
+                listenerCount += listAction.Count;
             }
             List<LuaListener> listListener;
             if (_mapPath2luaListener.TryGetValue(path, out listListener))
             {
-                i += listListener.Count;
+                listenerCount += listListener.Count;
             }
-            if (i <= 0)
+            if (listenerCount <= 0)
             {
                 StopSound(path);
             }
@@ -383,8 +383,8 @@ namespace Framework
         {
             for (int i = _listPlayingAudioSound.Count - 1; i >= 0; --i)
             {
-                AudioPlayer animationSound = _listPlayingAudioSound[i];
-                if (animationSound.IsPlaying() && animationSound.GetAudioPath().Equals(path))
+                AudioPlayer audioSound = _listPlayingAudioSound[i];
+                if (audioSound.IsPlaying() && audioSound.GetAudioPath().Equals(path))
                 {
                     return true;
                 }
