@@ -29,10 +29,10 @@ namespace Framework
 		{
 			// Reuses an existing component so repeated Get calls on one transform share one set of
 			// listener lists.
-			DragTrigger clickTrigger = transform.GetComponent<DragTrigger>();
-			if (clickTrigger == null)
-				clickTrigger = transform.gameObject.AddComponent<DragTrigger>();
-			return clickTrigger;
+			DragTrigger dragTrigger = transform.GetComponent<DragTrigger>();
+			if (dragTrigger == null)
+				dragTrigger = transform.gameObject.AddComponent<DragTrigger>();
+			return dragTrigger;
 		}
 
         /// <summary>
