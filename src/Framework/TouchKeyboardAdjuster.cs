@@ -115,10 +115,10 @@ namespace Framework
             {
                 using (AndroidJavaObject activity = unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity"))
                 using (AndroidJavaObject unityPlayer = activity.Get<AndroidJavaObject>("mUnityPlayer"))
-                using (AndroidJavaObject currentActivityObject = unityPlayer.Call<AndroidJavaObject>("getView"))
+                using (AndroidJavaObject view = unityPlayer.Call<AndroidJavaObject>("getView"))
                 using (AndroidJavaObject rect = new AndroidJavaObject("android.graphics.Rect"))
                 {
-                    currentActivityObject.Call("getWindowVisibleDisplayFrame", rect);
+                    view.Call("getWindowVisibleDisplayFrame", rect);
                     return Screen.height - rect.Call<int>("height");
                 }
             }
