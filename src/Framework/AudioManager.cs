@@ -62,7 +62,7 @@ namespace Framework
             _listToRemoveLuaListener = new List<LuaListener>();
 
             // Runs every frame to detect finished effects.
-            MonoSingleton<ScheduleManager>.instance.AddFrameListener(1, OnTick);
+            ScheduleManager.instance.AddFrameListener(1, OnTick);
         }
 
        

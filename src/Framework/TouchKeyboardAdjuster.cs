@@ -48,7 +48,7 @@ namespace Framework
             _transfParent = _transfContainer.parent as RectTransform;
             _halfHeightParent = _transfParent.rect.height * 0.5f;
 
-            Camera camera = MonoSingleton<UILayerManager>.instance.camera;
+            Camera camera = UILayerManager.instance.camera;
             Vector2 screenPosition = camera.WorldToScreenPoint(_transfReference.position);
             RectTransformUtility.ScreenPointToLocalPointInRectangle(_transfParent, screenPosition, camera, out _localPositionReference);
          
@@ -66,7 +66,7 @@ namespace Framework
 
         public void Update()
         {
-            Camera camera = MonoSingleton<UILayerManager>.instance.camera;
+            Camera camera = UILayerManager.instance.camera;
             
             Vector2 screenPosition = camera.WorldToScreenPoint(_transfReference.position);
 
