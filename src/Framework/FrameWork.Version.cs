@@ -112,18 +112,18 @@ namespace Framework
             // Entries are appended after any already in listResVersion.
             for (int i = 0; i < count; ++i)
             {
-                System.Collections.Generic.Dictionary<string, object> dict2 = (System.Collections.Generic.Dictionary<string, object>)arrayResVersion[i];
+                System.Collections.Generic.Dictionary<string, object> dictResVersion = (System.Collections.Generic.Dictionary<string, object>)arrayResVersion[i];
                 ResVersion v = new ResVersion();
-                v.version = dict2["version"].ToString();
-                v.url = dict2["url"].ToString();
-                v.md5 = dict2["md5"].ToString();
+                v.version = dictResVersion["version"].ToString();
+                v.url = dictResVersion["url"].ToString();
+                v.md5 = dictResVersion["md5"].ToString();
                 // Each entry needs "version", "url", "md5" and "size"; only "forceUpdate" is
                 // optional.
-                v.size = System.Convert.ToInt64(dict2["size"]);
+                v.size = System.Convert.ToInt64(dictResVersion["size"]);
 
-                if (dict2.ContainsKey("forceUpdate"))
+                if (dictResVersion.ContainsKey("forceUpdate"))
                 {
-                    v.forceUpdate = (bool)dict2["forceUpdate"];
+                    v.forceUpdate = (bool)dictResVersion["forceUpdate"];
                 }
                 else
                 {
@@ -152,13 +152,13 @@ namespace Framework
             for (int i = 0; i < count; ++i)
             {
                 ResVersion v = listResVersion[i];
-                System.Collections.Generic.Dictionary<string, object> dict2 = new System.Collections.Generic.Dictionary<string, object>();
-                dict2.Add("version", v.version);
-                dict2.Add("url", v.url);
-                dict2.Add("md5", v.md5);
-                dict2.Add("size", v.size);
-                dict2.Add("forceUpdate", v.forceUpdate);
-                arrayResVersion.Add(dict2);
+                System.Collections.Generic.Dictionary<string, object> dictResVersion = new System.Collections.Generic.Dictionary<string, object>();
+                dictResVersion.Add("version", v.version);
+                dictResVersion.Add("url", v.url);
+                dictResVersion.Add("md5", v.md5);
+                dictResVersion.Add("size", v.size);
+                dictResVersion.Add("forceUpdate", v.forceUpdate);
+                arrayResVersion.Add(dictResVersion);
             }
             dict.Add("resVersions", arrayResVersion);
             return MiniJSON.Json.Serialize(dict);
