@@ -75,35 +75,35 @@ namespace Framework
         {
             System.Collections.Generic.Dictionary<string, object> dict = (System.Collections.Generic.Dictionary<string, object>)MiniJSON.Json.Deserialize(args);
 
-            this.version = dict["version"].ToString();
-            this.resUrl = dict["resUrl"].ToString();
+            version = dict["version"].ToString();
+            resUrl = dict["resUrl"].ToString();
             if (dict.ContainsKey("forceUpdate"))
             {
-                this.forceUpdate = (bool)dict["forceUpdate"];
+                forceUpdate = (bool)dict["forceUpdate"];
             }
             else
             {
-                this.forceUpdate = false;
+                forceUpdate = false;
             }
 
             // The key is read with this exact spelling, so the manifest must use it too.
             if (dict.ContainsKey("foreceVersion"))
             {
                 // A JSON null and an absent key both give an empty string.
-                this.foreceVersion = dict["foreceVersion"] == null ? string.Empty : dict["foreceVersion"].ToString();
+                foreceVersion = dict["foreceVersion"] == null ? string.Empty : dict["foreceVersion"].ToString();
             }
             else
             {
-                this.foreceVersion = string.Empty;
+                foreceVersion = string.Empty;
             }
 
             if (dict.ContainsKey("appUrl"))
             {
-                this.appUrl = dict["appUrl"] == null ? string.Empty : dict["appUrl"].ToString();
+                appUrl = dict["appUrl"] == null ? string.Empty : dict["appUrl"].ToString();
             }
             else
             {
-                this.appUrl = string.Empty;
+                appUrl = string.Empty;
             }
 
             System.Collections.Generic.List<object> arrayResVersion = (System.Collections.Generic.List<object>)dict["resVersions"];
@@ -129,7 +129,7 @@ namespace Framework
                 {
                     v.forceUpdate = false;
                 }
-                this.listResVersion.Add(v);
+                listResVersion.Add(v);
             }
         }
 
