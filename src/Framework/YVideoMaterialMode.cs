@@ -9,13 +9,13 @@ namespace Framework
         /// Init's args[0] must be a Material. Transparent black hides the material until OnPrepared
         /// sets it to white, once frames arrive.
         /// </summary>
-        private static readonly Color PreparedColor = new Color(0, 0, 0, 0);
+        private static readonly Color UnpreparedColor = new Color(0, 0, 0, 0);
         
         private Material _material;
         public void Init(params object[] args)
         {
             _material = args[0] as Material;
-            _material.color = PreparedColor;
+            _material.color = UnpreparedColor;
         }
 
         public void Play(VideoPlayer videoPlayer)
