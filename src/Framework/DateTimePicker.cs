@@ -23,10 +23,10 @@ namespace Framework
 
         public static DateTimePicker Get(Transform transform)
         {
-            DateTimePicker clickTrigger = transform.GetComponent<DateTimePicker>();
-            if (clickTrigger == null)
-                clickTrigger = transform.gameObject.AddComponent<DateTimePicker>();
-            return clickTrigger;
+            DateTimePicker picker = transform.GetComponent<DateTimePicker>();
+            if (picker == null)
+                picker = transform.gameObject.AddComponent<DateTimePicker>();
+            return picker;
         }
 
         /// <summary>
