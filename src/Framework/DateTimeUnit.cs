@@ -175,10 +175,10 @@ namespace Framework
         /// <param name="delta"></param>
         private void ScrollGrids(Vector2 delta)
         {
-            var currentValue = _linkedBottom.First.Value.text.rectTransform.anchoredPosition.y;
+            var centerY = _linkedBottom.First.Value.text.rectTransform.anchoredPosition.y;
             // Stops dragging any further once the center cell has moved past half the container
             // height in the drag direction.
-            if (delta.y > 0 && currentValue > _containerHalfHeight || delta.y < 0 && currentValue < -_containerHalfHeight) return;
+            if (delta.y > 0 && centerY > _containerHalfHeight || delta.y < 0 && centerY < -_containerHalfHeight) return;
 
             var node = _linkedBottom.First;
             while (node != null)
