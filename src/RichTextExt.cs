@@ -169,8 +169,7 @@ public class RichTextExt : Text
             var settings = GetGenerationSettings(Vector2.zero);
             // Measures the converted output, not the raw markup, so the markup's own tags add no
             // width.
-            var outText = cachedTextGeneratorForLayout.GetPreferredWidth(_outputText, settings);
-            return (outText / pixelsPerUnit);
+            return cachedTextGeneratorForLayout.GetPreferredWidth(_outputText, settings) / pixelsPerUnit;
         }
     }
 
@@ -179,8 +178,7 @@ public class RichTextExt : Text
         get
         {
             var settings = GetGenerationSettings(new Vector2(rectTransform.rect.size.x, 0.0f));
-            var outputText = cachedTextGeneratorForLayout.GetPreferredHeight(_outputText, settings);
-            return (outputText / pixelsPerUnit);
+            return cachedTextGeneratorForLayout.GetPreferredHeight(_outputText, settings) / pixelsPerUnit;
         }
     }
 
