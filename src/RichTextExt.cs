@@ -550,7 +550,7 @@ public class RichTextExt : Text
     /// </summary>
     private void AddUnderlines(IList<UIVertex> listVertex, VertexHelper vertexHelper, float unitsPerPixel)
     {
-        TextGenerator text = null;
+        TextGenerator dashGenerator = null;
         IList<UIVertex> textVerts = null;
         float offsetX = 0;    // 偏移
         int count = _listUnderlineTag.Count;
@@ -563,11 +563,11 @@ public class RichTextExt : Text
             }
             // Built only when at least one valid underline exists, and once per call. Its first
             // four vertices, the first dash glyph, supply the UVs.
-            if (text == null)
+            if (dashGenerator == null)
             {
-                text = new TextGenerator();
-                text.Populate("——", _textGenerationSettings);
-                textVerts = text.verts;
+                dashGenerator = new TextGenerator();
+                dashGenerator.Populate("——", _textGenerationSettings);
+                textVerts = dashGenerator.verts;
             }
 
             int startIndex = info.startIndex * UIVertexPerChar;
@@ -691,9 +691,9 @@ public class RichTextExt : Text
                 _spriteParentTransform = (RectTransform)spritesGo.transform;
                 _spriteParentTransform.SetParent(transform, false);
             }
-            Vector2 temp = (transform as RectTransform).pivot;
-            _spriteParentTransform.anchorMin = temp;
-            _spriteParentTransform.anchorMax = temp;
+            Vector2 pivot = (transform as RectTransform).pivot;
+            _spriteParentTransform.anchorMin = pivot;
+            _spriteParentTransform.anchorMax = pivot;
             _spriteParentTransform.anchoredPosition = Vector2.zero;
             _spriteParentTransform.sizeDelta = Vector2.zero;
         }
