@@ -58,7 +58,7 @@ public class RichTextExt : Text
     //***自定义标签
     // 与XML标签对应
 
-    private Dictionary<string, Action<System.Xml.XmlNode, StringBuilder>> mapType2parser;
+    private Dictionary<string, Action<XmlNode, StringBuilder>> mapType2parser;
     /// <summary>
     /// The tag lists are reused across parses. Each count is the number of entries filled by the
     /// current parse. Entries beyond it are Reset to -1, so IsValid skips them.

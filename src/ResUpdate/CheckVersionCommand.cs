@@ -94,7 +94,7 @@ namespace ResUpdate
                     }
                     else if (!string.IsNullOrEmpty(_latestVersion.foreceVersion))
                     {
-                        if (Framework.Version.CompareVersion(_latestVersion.foreceVersion, _appVersion.version))
+                        if (Version.CompareVersion(_latestVersion.foreceVersion, _appVersion.version))
                         {
                             ShowForceDownloadNewVersionTips();
                         }

@@ -8,9 +8,9 @@ namespace ResUpdate
         private string _urlAssetData;
         private string _urlDependenciesData;
         private string _urlAddonPackageData;
-        private Framework.ResAssetPathData _assetData;
-        private Framework.ResDependenciesData _dependenciesData;
-        private Framework.AddonPackagesData _addonPackagesData;
+        private ResAssetPathData _assetData;
+        private ResDependenciesData _dependenciesData;
+        private AddonPackagesData _addonPackagesData;
 
         public InitResManagerCommand()
             : base()
@@ -20,31 +20,31 @@ namespace ResUpdate
         protected override void StartCommand()
         {
             _semaphore = 3;
-            _urlAssetData = Framework.FileUtil.GetFileUrl("Res/assetPathData.txt");
-            _urlDependenciesData = Framework.FileUtil.GetFileUrl("Res/dependenciesData.txt");
-            _urlAddonPackageData = Framework.FileUtil.GetFileUrl("Res/addonPackageData.txt");
+            _urlAssetData = FileUtil.GetFileUrl("Res/assetPathData.txt");
+            _urlDependenciesData = FileUtil.GetFileUrl("Res/dependenciesData.txt");
+            _urlAddonPackageData = FileUtil.GetFileUrl("Res/addonPackageData.txt");
             ResManager.instance.Load(_urlAssetData, ResLoadType.WWW, OnAssetDataLoaded);
             ResManager.instance.Load(_urlDependenciesData, ResLoadType.WWW, OnDependenciesDataLoaded);
             ResManager.instance.Load(_urlAddonPackageData, ResLoadType.WWW, OnAddonPackageDataLoaded);
         }
 
-        private void OnAssetDataLoaded(Framework.YResource resource)
+        private void OnAssetDataLoaded(YResource resource)
         {
-            _assetData = new Framework.ResAssetPathData();
+            _assetData = new ResAssetPathData();
             _assetData.Decode(resource.GetText());
             CheckComplete();
         }
 
-        private void OnDependenciesDataLoaded(Framework.YResource resource)
+        private void OnDependenciesDataLoaded(YResource resource)
         {
-            _dependenciesData = new Framework.ResDependenciesData();
+            _dependenciesData = new ResDependenciesData();
             _dependenciesData.Decode(resource.GetText());
             CheckComplete();
         }
 
-        private void OnAddonPackageDataLoaded(Framework.YResource resource)
+        private void OnAddonPackageDataLoaded(YResource resource)
         {
-            _addonPackagesData = new Framework.AddonPackagesData();
+            _addonPackagesData = new AddonPackagesData();
             _addonPackagesData.Decode(resource.GetText());
             CheckComplete();
         }

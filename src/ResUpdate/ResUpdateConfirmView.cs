@@ -43,7 +43,7 @@ namespace ResUpdate
             }
             else
             {
-                Framework.ResManager.instance.Cancel(Url, OnLoadCompleted);
+                ResManager.instance.Cancel(Url, OnLoadCompleted);
             }
         }
 
