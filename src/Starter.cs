@@ -36,8 +36,7 @@ public class Starter : MonoSingleton<Starter>
     {
         float minAspect = Core.Config.MinAspect;
         float maxAspect = Core.Config.MaxAspect;
-        float aspect = Camera.main.aspect;
-        float screenAspect = aspect;
+        float screenAspect = Camera.main.aspect;
         if (screenAspect < minAspect)
         {
             screenAspect = minAspect;
