@@ -10,13 +10,13 @@ public class Framework_Singleton_Framework_LuaResManagerWrap
 		// cannot be written in script.
 		L.BeginClass(typeof(Framework.Singleton<Framework.LuaResManager>), typeof(object), "Singleton_Framework_LuaResManager");
 
-		L.RegFunction("Dispose", new LuaInterface.LuaCSFunction(Dispose));
-		L.RegFunction("New", new LuaInterface.LuaCSFunction(_CreateFramework_Singleton_Framework_LuaResManager));
-		L.RegFunction("__tostring", new LuaInterface.LuaCSFunction(LuaInterface.ToLua.op_ToString));
+		L.RegFunction("Dispose", Dispose);
+		L.RegFunction("New", _CreateFramework_Singleton_Framework_LuaResManager);
+		L.RegFunction("__tostring", LuaInterface.ToLua.op_ToString);
 
 		// Read-only field: the setter slot is null, so scripts can read the shared instance but
 		// never replace it.
-		L.RegVar("instance", new LuaInterface.LuaCSFunction(get_instance), null);
+		L.RegVar("instance", get_instance, null);
 
 		L.EndClass();
 	}

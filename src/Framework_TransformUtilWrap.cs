@@ -11,15 +11,15 @@ public class Framework_TransformUtilWrap
 
 		// The script-side names must match the C# method names exactly, including the "Positioin"
 		// spelling, or existing script calls stop resolving.
-		L.RegFunction("SetPositioin", new LuaInterface.LuaCSFunction(SetPositioin));
-		L.RegFunction("SetPositionXY", new LuaInterface.LuaCSFunction(SetPositionXY));
-		L.RegFunction("SetPositionZ", new LuaInterface.LuaCSFunction(SetPositionZ));
-		L.RegFunction("SetLocalPositioin", new LuaInterface.LuaCSFunction(SetLocalPositioin));
-		L.RegFunction("SetLocalPositionXY", new LuaInterface.LuaCSFunction(SetLocalPositionXY));
-		L.RegFunction("SetLocalPositionZ", new LuaInterface.LuaCSFunction(SetLocalPositionZ));
-		L.RegFunction("ReorderPositionZByY", new LuaInterface.LuaCSFunction(ReorderPositionZByY));
-		L.RegFunction("New", new LuaInterface.LuaCSFunction(_CreateFramework_TransformUtil));
-		L.RegFunction("__tostring", new LuaInterface.LuaCSFunction(LuaInterface.ToLua.op_ToString));
+		L.RegFunction("SetPositioin", SetPositioin);
+		L.RegFunction("SetPositionXY", SetPositionXY);
+		L.RegFunction("SetPositionZ", SetPositionZ);
+		L.RegFunction("SetLocalPositioin", SetLocalPositioin);
+		L.RegFunction("SetLocalPositionXY", SetLocalPositionXY);
+		L.RegFunction("SetLocalPositionZ", SetLocalPositionZ);
+		L.RegFunction("ReorderPositionZByY", ReorderPositionZByY);
+		L.RegFunction("New", _CreateFramework_TransformUtil);
+		L.RegFunction("__tostring", LuaInterface.ToLua.op_ToString);
 
 		L.EndClass();
 	}
