@@ -58,7 +58,7 @@ public class RichTextExt : Text
     //***自定义标签
     // 与XML标签对应
 
-    private Dictionary<string, Action<System.Xml.XmlNode, StringBuilder>> mapType2parser;
+    private Dictionary<string, Action<XmlNode, StringBuilder>> mapType2parser;
     /// <summary>
     /// The tag lists are reused across parses. Each count is the number of entries filled by the
     /// current parse. Entries beyond it are Reset to -1, so IsValid skips them.
@@ -169,8 +169,7 @@ public class RichTextExt : Text
             var settings = GetGenerationSettings(Vector2.zero);
             // Measures the converted output, not the raw markup, so the markup's own tags add no
             // width.
-            var outText = cachedTextGeneratorForLayout.GetPreferredWidth(_outputText, settings);
-            return (outText / pixelsPerUnit);
+            return cachedTextGeneratorForLayout.GetPreferredWidth(_outputText, settings) / pixelsPerUnit;
         }
     }
 
@@ -179,8 +178,7 @@ public class RichTextExt : Text
         get
         {
             var settings = GetGenerationSettings(new Vector2(rectTransform.rect.size.x, 0.0f));
-            var outputText = cachedTextGeneratorForLayout.GetPreferredHeight(_outputText, settings);
-            return (outputText / pixelsPerUnit);
+            return cachedTextGeneratorForLayout.GetPreferredHeight(_outputText, settings) / pixelsPerUnit;
         }
     }
 
@@ -552,7 +550,7 @@ public class RichTextExt : Text
     /// </summary>
     private void AddUnderlines(IList<UIVertex> listVertex, VertexHelper vertexHelper, float unitsPerPixel)
     {
-        TextGenerator text = null;
+        TextGenerator dashGenerator = null;
         IList<UIVertex> textVerts = null;
         float offsetX = 0;    // 偏移
         int count = _listUnderlineTag.Count;
@@ -565,11 +563,11 @@ public class RichTextExt : Text
             }
             // Built only when at least one valid underline exists, and once per call. Its first
             // four vertices, the first dash glyph, supply the UVs.
-            if (text == null)
+            if (dashGenerator == null)
             {
-                text = new TextGenerator();
-                text.Populate("——", _textGenerationSettings);
-                textVerts = text.verts;
+                dashGenerator = new TextGenerator();
+                dashGenerator.Populate("——", _textGenerationSettings);
+                textVerts = dashGenerator.verts;
             }
 
             int startIndex = info.startIndex * UIVertexPerChar;
@@ -693,9 +691,9 @@ public class RichTextExt : Text
                 _spriteParentTransform = (RectTransform)spritesGo.transform;
                 _spriteParentTransform.SetParent(transform, false);
             }
-            Vector2 temp = (transform as RectTransform).pivot;
-            _spriteParentTransform.anchorMin = temp;
-            _spriteParentTransform.anchorMax = temp;
+            Vector2 pivot = (transform as RectTransform).pivot;
+            _spriteParentTransform.anchorMin = pivot;
+            _spriteParentTransform.anchorMax = pivot;
             _spriteParentTransform.anchoredPosition = Vector2.zero;
             _spriteParentTransform.sizeDelta = Vector2.zero;
         }
