@@ -12,12 +12,12 @@ namespace Core
         private const int GCFrameInterval = 9000;
         public void Init()
         {
-            MonoSingleton<ScheduleManager>.instance.AddFrameListener(GCFrameInterval, OnTick);
+            ScheduleManager.instance.AddFrameListener(GCFrameInterval, OnTick);
         }
 
         public override void Dispose()
         {
-            MonoSingleton<ScheduleManager>.instance.RemoveFrameListener(OnTick);
+            ScheduleManager.instance.RemoveFrameListener(OnTick);
             base.Dispose();
         }
 
@@ -27,8 +27,8 @@ namespace Core
         /// </summary>
         public void GC()
         {
-            Singleton<ResManager>.instance.GC();
-            MonoSingleton<LuaManager>.instance.GC();
+            ResManager.instance.GC();
+            LuaManager.instance.GC();
             System.GC.Collect();
         }
 

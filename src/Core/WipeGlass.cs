@@ -117,7 +117,7 @@ namespace Core
             if (eraser != null)
             {
                 Vector2 localPos;
-                RectTransformUtility.ScreenPointToLocalPointInRectangle(eraser.parent as RectTransform, Input.mousePosition, MonoSingleton<UILayerManager>.instance.camera, out localPos);
+                RectTransformUtility.ScreenPointToLocalPointInRectangle(eraser.parent as RectTransform, Input.mousePosition, UILayerManager.instance.camera, out localPos);
 
                 eraser.localPosition = localPos;
             }
@@ -186,7 +186,7 @@ namespace Core
     	private bool CheckPoint(Vector3 pScreenPos)
     	{
             Vector2 localPos;
-            RectTransformUtility.ScreenPointToLocalPointInRectangle(eraser.parent as RectTransform, Input.mousePosition, MonoSingleton<UILayerManager>.instance.camera, out localPos);
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(eraser.parent as RectTransform, Input.mousePosition, UILayerManager.instance.camera, out localPos);
 
             this.localPos.x = localPos.x / scaleW;
             this.localPos.y = localPos.y / scaleH;
