@@ -13,12 +13,12 @@ namespace Framework
         /// <summary>
         /// 放大因子
         /// </summary>
-        private const float ScaleFactor1 = 1.1f;
+        private const float LargerScaleFactor = 1.1f;
 
         /// <summary>
         /// 缩小因子
         /// </summary>
-        private const float ScaleFactor2 = 1.0f;
+        private const float SmallerScaleFactor = 1.0f;
 
         /// <summary>
         /// 缩放时间
@@ -82,7 +82,7 @@ namespace Framework
 
         private void Larger()
         {
-            _targetScale = _sourceScale * ScaleFactor1;
+            _targetScale = _sourceScale * LargerScaleFactor;
             _tween = transform.DOScale(_targetScale, ScaleDuration);
             // Larger and Smaller set each other as onComplete, so the pulse repeats until
             // StopScale.
@@ -91,7 +91,7 @@ namespace Framework
 
         private void Smaller()
         {
-            _targetScale = _sourceScale * ScaleFactor2;
+            _targetScale = _sourceScale * SmallerScaleFactor;
             _tween = transform.DOScale(_targetScale, ScaleDuration);
             _tween.onComplete = Larger;
         }
